@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class StateMachineInit : MonoBehaviour
+{
+    /// <summary>
+    /// Registers three states and picks state 0 as the start, but does not call machine.init.
+    /// </summary>
+    private void Awake()
+    {
+        StateMachine machine = gameObject.GetComponent<StateMachine>();
+
+        PlanetSeekState planetSeekState = new PlanetSeekState();
+        planetSeekState.init(0, 3, .1f, 20f, 50f, 10);
+        StateMachineState planetSeek = planetSeekState;
+
+        EnergyCollectState energyCollectState = new EnergyCollectState();
+        energyCollectState.init(1, .3f, 100f, 50f, 25f, 10, 35);
+        StateMachineState energyCollect = energyCollectState;
+
+        ObstacleAvoidState obstacleAvoidState = new ObstacleAvoidState();
+        // The first value here is 20, while the creator uses 25 for the same state.
+        obstacleAvoidState.init(2, 20f, 20f, .1f);
+        StateMachineState obstacleAvoid = obstacleAvoidState;
+
+        StateMachineTransition transitionToEnergyCollect = new StateMachineTransition();
+        transitionToEnergyCollect.init(TransitionType.ENERGY_CHASE_TRANSITION, 1);
+
+        StateMachineTransition transitionToPlanetSeek = new StateMachineTransition();
+        transitionToPlanetSeek.init(TransitionType.PLANET_SEEK_TRANSITION, 0);
+
+        StateMachineTransition transitionToObstacleAvoid = new StateMachineTransition();
+        transitionToObstacleAvoid.init(TransitionType.OBSTACLE_AVOID_TRANSITION, 2);
+
+        planetSeek.addTransition(transitionToEnergyCollect);
+        energyCollect.addTransition(transitionToPlanetSeek);
+        energyCollect.addTransition(transitionToObstacleAvoid);
+        // Obstacle avoidance can only return to energy collection. Planet seek has no bounty
+        // transition here.
+        obstacleAvoid.addTransition(transitionToEnergyCollect);
+
+        machine.addState(planetSeek);
+        machine.addState(energyCollect);
+        machine.addState(obstacleAvoid);
+
+        machine.setInitialStateID(0);
+    }
+}

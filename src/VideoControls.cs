@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Stop is zero, so an unset control value means stopped.
+/// </summary>
+public enum VideoControls
+{
+	Stop,
+	Play
+}

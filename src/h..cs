@@ -1,0 +1,6 @@
+using UnityEngine;
+
+internal class EmptyMarker {
+    public EmptyMarker() {
+    }
+}
