@@ -5,11 +5,6 @@ using System.Collections.Generic;
 /// Two modes: IDLE roams between planets, ECHASE hunts energy pickups; setMaterial shows which one
 /// is active.
 /// </summary>
-public enum HunterState{
-	IDLE,
-	ECHASE,
-}
-
 public class EnergyHunter : MonoBehaviour {
 	private GameObject target;
 	private HunterState state;
