@@ -127,7 +127,7 @@ static class Program
         {
             Host.Step();
             if (Application.loadedLevelName != level) { Console.WriteLine("frame {0}: loaded level {1}", Host.Frame, Application.loadedLevelName); level = Application.loadedLevelName; }
-            if (Host.Frame % 50 == 0 || Environment.GetEnvironmentVariable("TRACE") != null) Report(what);
+            if (Host.Frame % 50 == 0) Report(what);
         }
     }
 
