@@ -128,6 +128,7 @@ public class Energy : MonoBehaviour
         if(gen)
         {
             gen.ChangeSurfaceEnergy( 1 );
+            gen.AddEnergyToPlanet( Value, playerGenesis );
             Destroy(gameObject);
             CurrentGenerator = gen;
         }

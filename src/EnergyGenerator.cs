@@ -187,6 +187,7 @@ public class EnergyGenerator : MonoBehaviour
             if (Timer >= TimeToGenerate)
             {
                 Timer = 0;
+                GenerateEnergy();
             }
 
             // Example: energy 10, Max 20, Resistance 1, PlayerTimer 0 gives t = 11/20 = 0.55 and
@@ -317,6 +318,11 @@ public class EnergyGenerator : MonoBehaviour
             }
             
             SetGravity();
+
+            foreach (GameObject cond in ChargedPlanetCondition.Registered)
+            {
+                cond.SendMessage(isGenerating() ? "OnChargePlanet" : "OnDeadPlanet", gameObject, SendMessageOptions.DontRequireReceiver);
+            }
 
             return true;
         }

@@ -61,7 +61,7 @@ public class StarPiece : MonoBehaviour {
 			}else{
 				float slope = (Player.y-Obj.y)/(Player.x-Obj.x);
 				if(slope == 0.0f){
-					pos.y = Screen.width/2;
+					pos.y = Screen.height/2;
 					if(Player.x>Obj.x){
 						pos.x = Screen.width;
 					}else{
