@@ -62,7 +62,7 @@ public class StarPiece : MonoBehaviour {
 				float slope = (Player.y-Obj.y)/(Player.x-Obj.x);
 				if(slope == 0.0f){
 					pos.y = Screen.height/2;
-					if(Player.x>Obj.x){
+					if(Player.x<Obj.x){
 						pos.x = Screen.width;
 					}else{
 						pos.x = 0.0f;

@@ -102,11 +102,11 @@ namespace UnityEngine
         public bool wordWrap;
     }
 
-    /// <summary>What one GUI call drew: a label, text area, texture or button, with its rect and the GUI colour then.</summary>
+    /// <summary>What one GUI call drew: a label, text area, texture or button, with its rect (and texture coordinates) and the GUI colour then.</summary>
     public class GuiRecord
     {
         public string Kind, Text;
-        public Rect Rect;
+        public Rect Rect, TexCoords;
         public Texture Texture;
         public Color Color;
         public override string ToString() { return Kind + " " + (Text ?? (Texture != null ? Texture.name : "")) + " " + Rect; }
@@ -127,7 +127,7 @@ namespace UnityEngine
         public static string TextArea(Rect position, string text, GUIStyle style) { Record("TextArea", position, text, null); return text; }
         public static void DrawTexture(Rect position, Texture image) { Record("Texture", position, null, image); }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { Record("Texture", position, null, image); }
-        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { Record("Texture", position, null, image); }
+        public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { Record("Texture", position, null, image); records[records.Count - 1].TexCoords = texCoords; }
 
         public static bool Button(Rect position, Texture image, GUIStyle style)
         {
