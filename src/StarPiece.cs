@@ -61,8 +61,8 @@ public class StarPiece : MonoBehaviour {
 			}else{
 				float slope = (Player.y-Obj.y)/(Player.x-Obj.x);
 				if(slope == 0.0f){
-					pos.y = Screen.width/2;
-					if(Player.x>Obj.x){
+					pos.y = Screen.height/2;
+					if(Player.x<Obj.x){
 						pos.x = Screen.width;
 					}else{
 						pos.x = 0.0f;
