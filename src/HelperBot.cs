@@ -11,9 +11,12 @@ public class HelperBot : MonoBehaviour {
 		// The system lies in the world z/y plane: z is used as x and y as y.
 		Vector2 PlayerSys = new Vector2(SpaceObject.Player.transform.position.z - SystemCenter.x, SpaceObject.Player.transform.position.y - SystemCenter.y);
 
-		// Only the angle is kept, so the bot starts on the ellipse at the player's bearing; Atan
-		// alone cannot tell opposite quadrants apart here.
+		// Only the angle is kept, so the bot starts on the ellipse at the player's bearing; a
+		// negative x adds 180, as in Update.
 		float angle = Mathf.Atan(PlayerSys.y/PlayerSys.x)*180/Mathf.PI;
+		if(PlayerSys.x < 0){
+			angle += 180;
+		}
 
 		PlayerSys.x = Mathf.Cos(angle*Mathf.PI/180);
 		PlayerSys.x *= SystemSize.x;
@@ -48,9 +51,12 @@ public class HelperBot : MonoBehaviour {
 			if(curAngle == angleP)
 				return;
 
-			// Chooses the shorter way round the circle: for example 260 against 0 becomes -100.
+			// Chooses the shorter way round the circle: for example 260 against 0 becomes -100,
+			// and 0 against 260 becomes 360.
 			if(Mathf.Abs(curAngle-360-angleP) < Mathf.Abs(curAngle-angleP)){
 				curAngle -= 360;
+			}else if(Mathf.Abs(curAngle+360-angleP) < Mathf.Abs(curAngle-angleP)){
+				curAngle += 360;
 			}
 
 			// The +90 and -90 shift leaves the comparison unchanged, since both angles move by the

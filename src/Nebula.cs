@@ -212,8 +212,8 @@ public class Nebula : MonoBehaviour {
 		
 		obj.rigidbody.velocity *= Gelatin_ResistanceFactor;
 		// Once the object has almost stopped, per-frame damping is switched off for the whole
-		// zone.
-		if(obj.rigidbody.velocity.magnitude < 1)
+		// zone; the magnet keeps running.
+		if(obj.rigidbody.velocity.magnitude < 1 && Type != NebulaType.EnergyMagnet)
 		{
 			mShouldUpdate = false;
 		}
