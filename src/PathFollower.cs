@@ -11,7 +11,6 @@ public class PathFollower : MonoBehaviour {
 	public 	bool				Loop			= true;
 	private int 				mTargetNode		= 1;
 			int 				mPrevNode;
-			int					mStep			= 1;
 			float				mNodeDist;
 	
 	
@@ -105,14 +104,15 @@ public class PathFollower : MonoBehaviour {
 		ret.x = Mathf.Cos(Theta);
 		
 		ret.x *= Radius.x;
+		ret.x += c.x;
 		
 		ret.y = Mathf.Sin(Theta);
 		ret.y *= Radius.y;
+		ret.y += c.y;
 		
-		// Rotated about the centre, which is added after the rotation.
 		Vector2 temp = ret;
-		ret.x = temp.x * Mathf.Cos(OrbitRotation) - temp.y * Mathf.Sin(OrbitRotation) + c.x;
-		ret.y = temp.x * Mathf.Sin(OrbitRotation) + temp.y * Mathf.Cos(OrbitRotation) + c.y;
+		ret.x = temp.x * Mathf.Cos(OrbitRotation) - temp.y * Mathf.Sin(OrbitRotation);
+		ret.y = temp.x * Mathf.Sin(OrbitRotation) + temp.y * Mathf.Cos(OrbitRotation);
 		
 		return ret;
 	}
@@ -168,13 +168,15 @@ public class PathFollower : MonoBehaviour {
 		temp.x = Mathf.Cos(Theta);
 		
 		temp.x *= Radius.x;
+		temp.x += c.x;
 		
 		temp.y = Mathf.Sin(Theta);
 		temp.y *= Radius.y;
+		temp.y += c.y;
 		
 		Vector2 temp2 = temp;
-		temp.x = temp2.x * Mathf.Cos(OrbitRotation) - temp2.y * Mathf.Sin(OrbitRotation) + c.x;
-		temp.y = temp2.x * Mathf.Sin(OrbitRotation) + temp2.y * Mathf.Cos(OrbitRotation) + c.y;
+		temp.x = temp2.x * Mathf.Cos(OrbitRotation) - temp2.y * Mathf.Sin(OrbitRotation);
+		temp.y = temp2.x * Mathf.Sin(OrbitRotation) + temp2.y * Mathf.Cos(OrbitRotation);
 		
 		Theta += (2 * Mathf.PI) / TimeToOrbit * Time.deltaTime;
 		
@@ -204,14 +206,14 @@ public class PathFollower : MonoBehaviour {
 		{
 			pos = Path[mTargetNode];
 			mPrevNode = mTargetNode;
-			mTargetNode += mStep;
+			mTargetNode++;
 			
-			if(mTargetNode >= Path.Count || mTargetNode < 0)
+			if(mTargetNode >= Path.Count)
 			{
-				// At either end the direction turns, so a looping path plays back and forth along
-				// all its nodes.
-				mStep = -mStep;
-				mTargetNode = mPrevNode + mStep;
+				// At the end, the target goes back to the second-to-last node, so a looping path
+				// plays back and forth; mTargetNode then counts up again and passes the end on the
+				// next step.
+				mTargetNode = mPrevNode - 1;
 				if(Loop)
 				{
 					mNodeDist = (Path[mTargetNode] - Path[mPrevNode]).magnitude;

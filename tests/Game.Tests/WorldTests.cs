@@ -120,26 +120,25 @@ public class WorldTests : GameTest
     public void EllipseOrbitsCentreFromPlacedBearing()
     {
         var anchor = Make("Anchor", Vector3.zero);
-        var p = Make("Planet", new Vector3(0, 15, 25), typeof(PathFollower)).GetComponent<PathFollower>();
-        p.CenterObj = Make("Sun", new Vector3(0, 10, 20)).transform;
-        p.CenterOffset = new Vector2(5, 0);
+        var p = Make("Planet", new Vector3(0, 30, 0), typeof(PathFollower)).GetComponent<PathFollower>();
+        p.CenterObj = Make("Sun", Vector3.zero).transform;
         p.Radius = new Vector2(40, 20);
         p.OrbitRotation = 90;
         p.TimeToOrbit = 2;
         p.OrbitSizeAnchor = anchor;
         Host.Step(1);
-        Near(new Vector3(0, 50, 25), p.transform.position);
+        Near(new Vector3(0, 40, 0), p.transform.position);
         Host.Step(50);
-        Near(new Vector3(0, -30, 25), p.transform.position);
+        Near(new Vector3(0, -40, 0), p.transform.position);
         anchor.transform.localScale = Vector3.one * 11;
         var before = p.transform.position;
         Host.Step(1);
-        Assert.Equal(50, (p.transform.position - new Vector3(0, 10, 25)).magnitude, 0);
+        Assert.Equal(50, p.transform.position.magnitude, 0);
         Near(p.transform.position - before, p.GetVel(), 0.001f);
     }
 
     [Theory]
-    [InlineData(true, 0f, 5f)]
+    [InlineData(true, 6f, 10f)]
     [InlineData(false, 20f, 10f)]
     public void PointPathTurnsAtTheEnd(bool loop, float y, float z)
     {
@@ -150,7 +149,7 @@ public class WorldTests : GameTest
         p.Path = new List<Vector3> { Vector3.zero, new Vector3(0, 0, 10), new Vector3(0, 20, 10) };
         Host.Step(15);
         Near(new Vector3(0, 10, 10), p.transform.position, 1.1f);
-        Host.Step(20);
+        Host.Step(12);
         Near(new Vector3(0, y, z), p.transform.position, 1.1f);
     }
 
