@@ -223,6 +223,10 @@ public class PathFollower : MonoBehaviour {
 					mNodeDist = 0;
 				}
 			}
+			else
+			{
+				mNodeDist = (Path[mTargetNode] - Path[mPrevNode]).magnitude;
+			}
 		}
 		
 		return pos;
