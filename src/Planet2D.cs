@@ -170,6 +170,8 @@ public class Planet2D : SpaceObject
 				// Sent only when the pull is nonzero, so the player learns which planets are
 				// acting on it this step.
 				SpaceObject.PlayerScript.SetGravityUpdate(this); 
+				OnPlanetIndicator indicator = SpaceObject.Player.GetComponent<OnPlanetIndicator>(); 
+				if (indicator) indicator.SetGravityUpdate(this); 
 			} 
 		} 
 	}
@@ -193,6 +195,21 @@ public class Planet2D : SpaceObject
 
     protected void applyEnemyGravity()
     {
+        foreach (GameObject enemy in SpaceObject.Enemies)
+        {
+            float distanceOffset = 0;
+            if (GravityFromSurface)
+                distanceOffset = transform.localScale.z / 2 - 10.0f;
+            float activeGravity;
+            Vector3 grav = SpaceObject.CalcGrav(gameObject, enemy, Gravity, out activeGravity, distanceOffset, false);
+
+            if (grav.magnitude > 0 && enemy.rigidbody)
+            {
+                enemy.rigidbody.AddForce(grav, ForceMode.Acceleration);
+                OnPlanetIndicator indicator = enemy.GetComponent<OnPlanetIndicator>();
+                if (indicator) indicator.SetGravityUpdate(this);
+            }
+        }
     }
 
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Xml;
+using System.IO;
 using Debug = UnityEngine.Debug;
 
 public class StateMachineData
@@ -18,8 +19,8 @@ public class TransitionData
 }
 
 /// <summary>
-/// Builds a unit's state machine and hands it to the StateMachine on the same object. The XML
-/// reader handlers run only if ReadFile is called.
+/// Builds a unit's state machine and hands it to the StateMachine on the same object, from the unit
+/// file named by Filename (relative to the program's folder) or, left empty, from four built-in states.
 /// </summary>
 public class StateMachineCreator : MonoBehaviour
 {
@@ -38,6 +39,13 @@ public class StateMachineCreator : MonoBehaviour
 
     private void Start()
     {
+        if (Filename != String.Empty)
+        {
+            mReader = XmlReader.Create(Path.Combine(AppContext.BaseDirectory, Filename));
+            ReadFile();
+            return;
+        }
+
         readInStateMachine = new StateMachineData();
 
         readInStateMachine.initialState = 0;

@@ -3,7 +3,7 @@ using UnityEngine;
 public class StateMachineInit : MonoBehaviour
 {
     /// <summary>
-    /// Registers three states and picks state 0 as the start, but does not call machine.init.
+    /// Registers three states, picks state 0 as the start and starts the machine.
     /// </summary>
     private void Awake()
     {
@@ -43,5 +43,6 @@ public class StateMachineInit : MonoBehaviour
         machine.addState(obstacleAvoid);
 
         machine.setInitialStateID(0);
+        machine.init();
     }
 }
