@@ -105,7 +105,7 @@ public class AiTests : GameTest
     [Fact]
     public void UnitFileReadsAttributesNestedTransitionsAndLaterStatesReplaceEarlier()
     {
-        string file = Path.Combine(Path.GetTempPath(), "unit-test.xml");
+        string file = Path.GetTempFileName();
         File.WriteAllText(file, "<unit initialState=\"5\" x=\"0\" y=\"0\"><state type=\"0\" id=\"9\"></state>"
             + "<state type=\"2\" id=\"5\"><transition><type>1</type><id>9</id></transition></state>"
             + "<state type=\"3\" id=\"9\"></state></unit>");
