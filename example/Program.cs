@@ -104,6 +104,13 @@ static class Program
         var sun = Make("Sun", new Vector3(0, 0, 600), 50, typeof(SphereCollider), typeof(MeshRenderer), typeof(AudioSource), typeof(Sun2D));
         sun.renderer.material = Mat("Sun");
 
+        var robot = Make("Robot", new Vector3(0, 0, -120), 2, typeof(Rigidbody), typeof(SphereCollider), typeof(OnPlanetIndicator), typeof(StateMachine), typeof(StateMachineCreator));
+        robot.rigidbody.useGravity = false;
+        robot.GetComponent<StateMachineCreator>().Filename = "Units/Player.xml"; // the shipped unit file
+        var machine = robot.GetComponent<StateMachine>();
+        machine.GUIState = Make("Status", robot.transform.position, 1, typeof(MeshRenderer));
+        foreach (StateType state in Enum.GetValues(typeof(StateType))) machine.GUIMats.Add(Mat(state.ToString()));
+
         var pause = Make("Pause", Vector3.zero, 1, typeof(PauseMenu)).GetComponent<PauseMenu>();
         pause.PauseButton = Art("Pause");
     }
@@ -115,9 +122,10 @@ static class Program
         foreach (var r in Host.Gui) if (r.Text != null) gui.Add(r.Text);
         if (player == null) { Console.WriteLine("frame {0} {1}: level {2}, GUI labels [{3}]", Host.Frame, what, Application.loadedLevelName, string.Join(", ", gui)); return; }
         var sun = GameObject.Find("Sun").GetComponent<Sun2D>();
-        Console.WriteLine("frame {0} {1}: player at {2}, on surface {3}, CollectedEnergy {4}, energy orbs {5}, sun CurrentEnergy {6}, GUI labels [{7}]",
+        var robot = GameObject.Find("Robot").GetComponent<StateMachine>().GUIState.renderer.sharedMaterial.name;
+        Console.WriteLine("frame {0} {1}: player at {2}, on surface {3}, CollectedEnergy {4}, energy orbs {5}, sun CurrentEnergy {6}, robot state {7}, GUI labels [{8}]",
             Host.Frame, what, player.transform.position, SpaceObject.PlayerScript.OnPlanetSurface(),
-            player.GetComponent<EnergyCollector>().CollectedEnergy, SpaceObject.Energies.Count, sun.CurrentEnergy, string.Join(", ", gui));
+            player.GetComponent<EnergyCollector>().CollectedEnergy, SpaceObject.Energies.Count, sun.CurrentEnergy, robot, string.Join(", ", gui));
     }
 
     static void Play(int frames, string what)
@@ -163,7 +171,12 @@ static class Program
         Host.SetTouches(Host.Touch(1, 900, 300, TouchPhase.Ended));
         Play(1, "boost");
         Host.SetTouches();
-        Play(147, "boosted");
+        Play(47, "boosted");
+
+        Host.SetKey(KeyCode.T, true);                    // T hands the state-machine robot over to its AI
+        Play(1, "T");
+        Host.SetKey(KeyCode.T, false);
+        Play(99, "robot on AI");
         Report("end");
         if (Host.Errors.Count > 0) Console.WriteLine("{0} script errors", Host.Errors.Count);
     }
