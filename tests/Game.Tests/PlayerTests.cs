@@ -240,7 +240,7 @@ public class PlayerTests : GameTest
         var go = Make("V", Vector3.zero, typeof(Rigidbody), typeof(VelocityReader));
         go.rigidbody.useGravity = false;
         go.rigidbody.velocity = new Vector3(50, 5, 10);
-        Host.Step(2);
+        Host.Step(3);
         Assert.Equal(new Vector2(0.2f, 0.1f), go.GetComponent<VelocityReader>().Velocity);
     }
 
