@@ -76,8 +76,7 @@ public class PrototypeTests : GameTest
     [InlineData(KeyCode.D, 0, 0, 95)]
     public void PlayerKeysMoveAlongItsOwnAxesAndTurn(KeyCode key, float vx, float vz, float yaw)
     {
-        GameCamera cam;
-        var p = Walker(out cam);
+        var p = Walker(out _);
         p.transform.rotation = Quaternion.Euler(0, 90, 0);
         Key(key, true);
         Host.Step();
@@ -88,8 +87,7 @@ public class PrototypeTests : GameTest
     [Fact]
     public void PlayerJumpsOncePerPressAndThrustStopsAtCap()
     {
-        GameCamera cam;
-        var p = Walker(out cam);
+        var p = Walker(out _);
         Key(KeyCode.Space, true);
         Host.Step(3);
         Assert.Equal(new Vector3(0, -9.81f * 30, 0), Physics.gravity);
