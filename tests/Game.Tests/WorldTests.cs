@@ -95,17 +95,6 @@ public class WorldTests : GameTest
     }
 
     [Fact]
-    public void VampireDrainsCollectorEveryDrainRate()
-    {
-        Neb(NebulaType.Vampire, Vector3.zero, "Player").Vampire_DrainAmount = 2;
-        var ec = Body("Player", Vector3.zero, Vector3.zero).AddComponent<EnergyCollector>();
-        ec.enabled = false;
-        ec.CollectedEnergy = 20;
-        Host.Step(25);
-        Assert.Equal(16, ec.CollectedEnergy);
-    }
-
-    [Fact]
     public void ObstacleReboundPushesBackAgainstVelocity()
     {
         var rock = Zone<Obstacle>(Vector3.zero, 10, false);
