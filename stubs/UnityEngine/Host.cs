@@ -35,8 +35,7 @@ namespace UnityEngine
         static void Load(int index)
         {
             if (index < 0 || index >= levels.Count) return;
-            foreach (GameObject go in objects.ToArray()) pendingDestroy.Add(go);
-            RunDestroys();
+            DestroyAll();
             Physics.Reset();
             Application.loadedLevel = index;
             Application.loadedLevelName = levels[index].Key;
@@ -170,6 +169,12 @@ namespace UnityEngine
             return list;
         }
 
+        static void DestroyAll()
+        {
+            pendingDestroy.AddRange(objects);
+            RunDestroys();
+        }
+
         static void RunDestroys()
         {
             while (pendingDestroy.Count > 0)
@@ -221,8 +226,7 @@ namespace UnityEngine
         /// <summary>Destroys everything and puts the engine back as it starts, for the next test.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray()) pendingDestroy.Add(go);
-            RunDestroys();
+            DestroyAll();
             objects.Clear();
             pendingAwake.Clear();
             pendingLevel = -1;

@@ -220,12 +220,12 @@ namespace UnityEngine
             if (a.isTrigger || b.isTrigger)
             {
                 Host.Message(a.gameObject, "OnTrigger" + phase, b);
-                if (b) Host.Message(b.gameObject, "OnTrigger" + phase, a);
+                Host.Message(b.gameObject, "OnTrigger" + phase, a);
             }
             else
             {
                 Host.Message(a.gameObject, "OnCollision" + phase, new Collision { collider = b });
-                if (a && b) Host.Message(b.gameObject, "OnCollision" + phase, new Collision { collider = a });
+                Host.Message(b.gameObject, "OnCollision" + phase, new Collision { collider = a });
             }
         }
     }

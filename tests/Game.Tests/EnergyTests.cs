@@ -176,8 +176,14 @@ public class EnergyTests : PlayScene
         Host.Step();
         Assert.Equal(8, ec.CollectedEnergy);
         Assert.Contains(Host.Gui, r => r.Text == "VICTORY!");
-        Host.Step(135);
-        Assert.Equal(ec.woohoo, Host.Played(ec.audio).Single());
+        WinsThenLoadsMenu(ec.audio, ec.woohoo, 135);
+    }
+
+    /// <summary>The victory sound plays once and MainMenu loads 3 s after the win, not before.</summary>
+    static void WinsThenLoadsMenu(AudioSource source, AudioClip woohoo, int stepsBefore)
+    {
+        Host.Step(stepsBefore);
+        Assert.Equal(woohoo, Host.Played(source).Single());
         Assert.Null(Application.loadedLevelName);
         Host.Step(20);
         Assert.Equal("MainMenu", Application.loadedLevelName);
@@ -382,11 +388,7 @@ public class EnergyTests : PlayScene
         Assert.Equal(20, sun.CurrentEnergy);
         Assert.Contains(Host.Gui, r => r.Text == "VICTORY!");
         Assert.True(cam.audio.mute);
-        Host.Step(130);
-        Assert.Equal(sun.woohoo, Host.Played(sun.audio).Single());
-        Assert.Null(Application.loadedLevelName);
-        Host.Step(20);
-        Assert.Equal("MainMenu", Application.loadedLevelName);
+        WinsThenLoadsMenu(sun.audio, sun.woohoo, 130);
     }
 
     [Theory]
