@@ -96,7 +96,7 @@ public class EnergyCollector : MonoBehaviour
             glory.Normalize();
         }
 		
-		// The sound plays once, muting the current camera's AudioSource; three seconds after the
+		// The sound plays once, muting the main camera's AudioSource; three seconds after the
 		// goal is reached, MainMenu loads.
 		if(EnergyGoal && CollectedEnergy >= WinEnergy)
 		{
@@ -104,7 +104,7 @@ public class EnergyCollector : MonoBehaviour
 			if(!woohooPlayed)
 			{
                 
-                AudioSource audioy = Camera.current.GetComponent("AudioSource") as AudioSource;
+                AudioSource audioy = Camera.main.GetComponent("AudioSource") as AudioSource;
                 if (audioy)
                 {
                     audioy.mute = true;

@@ -55,7 +55,7 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Step();
         }
 
-        /// <summary>One frame: Awake, Start, FixedUpdate and the physics step (not while paused), Update, OnGUI, destroys, a pending level load.</summary>
+        /// <summary>One frame: Awake, Start, FixedUpdate and the physics step (not while paused), Update, OnGUI as a layout pass and a repaint pass, destroys, a pending level load.</summary>
         public static void Step()
         {
             RunAwakes();
@@ -67,8 +67,13 @@ namespace UnityEngine
             }
             RunStarts();
             Broadcast("Update");
+            Camera.drawing = true;
+            GUI.repaint = false;
+            Broadcast("OnGUI");
+            GUI.repaint = true;
             GUI.records.Clear();
             Broadcast("OnGUI");
+            Camera.drawing = false;
             RunDestroys();
             if (pendingLevel >= 0)
             {
@@ -93,14 +98,27 @@ namespace UnityEngine
             return Live(c) && (b == null || b.enabled);
         }
 
-        internal static void RunAwakes()
+        /// <summary>Wakes the pending components; those of inactive objects wait until their object is activated.</summary>
+        internal static void RunAwakes() { Wake(p => p.gameObject.activeInHierarchy || p.gameObject.prefab || p.destroyed); }
+
+        /// <summary>SetActive(true) wakes the waiting components of the object and its children, as Unity does; Start follows before their next frame.</summary>
+        internal static void Activated(GameObject go) { Wake(p => p.gameObject.activeInHierarchy && Below(p.transform, go.transform)); }
+
+        static void Wake(Predicate<Component> ready)
         {
-            while (pendingAwake.Count > 0)
+            Component c;
+            while ((c = pendingAwake.Find(ready)) != null)
             {
-                Component[] batch = pendingAwake.ToArray();
-                pendingAwake.Clear();
-                foreach (Component c in batch) Awake(c);
+                pendingAwake.Remove(c);
+                Awake(c);
             }
+        }
+
+        static bool Below(Transform t, Transform root)
+        {
+            for (; t != null; t = t.parent)
+                if (t == root) return true;
+            return false;
         }
 
         internal static void Awake(Component c)
@@ -218,7 +236,7 @@ namespace UnityEngine
         public static void SetScreen(int width, int height, float dpi) { Screen.width = width; Screen.height = height; Screen.dpi = dpi; }
 
         // ---- output ----
-        /// <summary>What the game's GUI calls recorded in the last frame.</summary>
+        /// <summary>What the game's GUI calls recorded in the last frame's repaint pass.</summary>
         public static IList<GuiRecord> Gui { get { return GUI.records.AsReadOnly(); } }
         public static IList<AudioClip> Played(AudioSource source) { return source.played.AsReadOnly(); }
         public static int Stops(AudioSource source) { return source.stops; }

@@ -24,8 +24,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The camera the frame is drawn with: the main one.</summary>
-        public static Camera current { get { return main; } }
+        internal static bool drawing;
+
+        /// <summary>The camera the frame is drawn with, the main one, while the OnGUI passes run; null at other times.</summary>
+        public static Camera current { get { return drawing ? main : null; } }
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }

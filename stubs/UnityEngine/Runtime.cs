@@ -112,11 +112,12 @@ namespace UnityEngine
         public override string ToString() { return Kind + " " + (Text ?? (Texture != null ? Texture.name : "")) + " " + Rect; }
     }
 
-    /// <summary>Draws nothing: each call is recorded; Button and SelectionGrid answer a click or touch that began inside them this frame (GUI y runs down from the top).</summary>
+    /// <summary>Draws nothing: each call is recorded; Button and SelectionGrid answer a click or touch that began inside them this frame, in the layout pass only (GUI y runs down from the top).</summary>
     public static class GUI
     {
         public static Color color = Color.white;
         internal static readonly List<GuiRecord> records = new List<GuiRecord>();
+        internal static bool repaint;
 
         static void Record(string kind, Rect rect, string text, Texture texture)
         {
@@ -153,6 +154,7 @@ namespace UnityEngine
 
         static bool Pressed(Rect r)
         {
+            if (repaint) return false;
             if (Input.GetMouseButtonDown(0) && r.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y))) return true;
             foreach (Touch t in Input.touchList)
                 if (t.phase == TouchPhase.Began && r.Contains(new Vector2(t.position.x, Screen.height - t.position.y))) return true;

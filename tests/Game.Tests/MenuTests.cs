@@ -216,8 +216,8 @@ public class MenuTests : GameTest
     }
 
     [Theory]
-    [InlineData(false, 19, 22)]
-    [InlineData(true, 4, 7)]
+    [InlineData(false, 9, 12)]
+    [InlineData(true, 2, 4)]
     public void IdleTimeOutGoesToMenuSlideshowUntilAKey(bool paused, int min, int max)
     {
         PlayerPrefs.SetInt(MenuGUI.LastLevel, 2);
@@ -253,6 +253,32 @@ public class MenuTests : GameTest
         Key(KeyCode.W, false);
         Host.Step();
         Assert.DoesNotContain(Host.Gui, r => r.Texture == s0 || r.Texture == s1);
+        Assert.True(Shows("Start!"));
+    }
+
+    [Fact]
+    public void KeyForOneFrameEndsTheMenuSlideshowForGood()
+    {
+        var slide = new Texture2D(64, 64);
+        Host.AddLevel("MainMenu", () =>
+        {
+            Menu(3);
+            Make("Help", Vector3.zero, typeof(HelpMenu));
+            var t = Make("TimeOut", Vector3.zero, typeof(TimeOutMenu)).GetComponent<TimeOutMenu>();
+            t.MenuTimeUntilTimeOut = 0.3f;
+            t.Slideshow = new List<Texture2D> { slide, new Texture2D(64, 64) };
+        });
+        Host.LoadFirstLevel();
+        for (int i = 0; i < 30 && !HelpMenu.Paused; i++) Host.Step();
+        Host.Step();
+        Assert.Contains(Host.Gui, r => r.Texture == slide);
+        Assert.False(Shows("Start!"));
+        Key(KeyCode.W, true);
+        Host.Step();
+        Key(KeyCode.W, false);
+        Host.Step(5);
+        Assert.Equal(0, PlayerPrefs.GetInt(TimeOutMenu.PlayVideo));
+        Assert.DoesNotContain(Host.Gui, r => r.Texture == slide);
         Assert.True(Shows("Start!"));
     }
 }

@@ -268,4 +268,17 @@ public class WorldTests : GameTest
         float deg = Mathf.Acos(Vector3.Dot(Vector3.forward, r.transform.forward)) * Mathf.Rad2Deg;
         Assert.InRange(deg, lo - 0.1f, hi + 0.1f);
     }
+
+    [Fact]
+    public void InactivePropWaitsThenTurnsOnceActivated()
+    {
+        var r = Make("Prop", Vector3.zero, typeof(Rotate)).GetComponent<Rotate>();
+        r.Max = 20;
+        r.gameObject.SetActive(false);
+        Host.Step(10);
+        Near(Vector3.up, r.transform.up);
+        r.gameObject.SetActive(true);
+        Host.Step(10);
+        Assert.True(Vector3.Dot(Vector3.up, r.transform.up) < 0.999f);
+    }
 }
