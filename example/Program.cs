@@ -35,11 +35,13 @@ static class Program
         var sun = Host.MakePrefab(Make("SunButton", Vector3.zero, 10, typeof(MeshRenderer)));
         var planet = Host.MakePrefab(Make("ClickPlanet", Vector3.zero, 5, typeof(MeshRenderer), typeof(LevelNameHolder)));
         var foliage = Host.MakePrefab(Make("Foliage", Vector3.zero, 1, typeof(MeshRenderer)));
-        var menu = MainCamera(new Vector3(50, 0, 0), typeof(Camera), typeof(MenuGUI)).GetComponent<MenuGUI>();
+        var cam = MainCamera(new Vector3(0, 0, -10), typeof(Camera), typeof(MenuGUI));
+        cam.transform.rotation = Quaternion.identity; // the ring lies in the x/y plane, so the menu's camera looks along +z
+        var menu = cam.GetComponent<MenuGUI>();
         menu.SunButton = sun;
         menu.ClickPlanet = planet;
-        menu.Levels = new List<string> { "Level1" };
-        menu.LevelNames = new List<string> { "First Light" };
+        menu.Levels = new List<string> { "Level1", "Title" };
+        menu.LevelNames = new List<string> { "First Light", "Title Screen" };
         menu.PlanetMaterials = new List<Material> { Mat("Planet") };
         menu.PlanetFoliage = new List<GameObject> { foliage };
         menu.BKG = Make("Background", Vector3.zero, 100);
@@ -153,6 +155,7 @@ static class Program
         Host.SetMouse(new Vector3(640, 360, 0), false);
         Play(10, "menu");
         Report("menu");
+        foreach (var r in Host.Gui) if (r.Text != null) Console.WriteLine("  menu label {0} in {1}", r.Text, r.Rect);
 
         Host.SetKey(KeyCode.Space, true);                  // Space on the menu starts the selected level
         Play(1, "space");
