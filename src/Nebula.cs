@@ -88,7 +88,7 @@ public class Nebula : MonoBehaviour {
 			mShouldUpdate = false;
 		}
 		
-		if(OneTimeUse)
+		if(OneTimeUse && InteractionTags.Contains(collider.tag))
 		{
 			Expire();
 		}

@@ -61,11 +61,12 @@ public class WorldTests : GameTest
     [Theory]
     [InlineData(4f, false, 10f)]
     [InlineData(8f, true, 16f)]
-    public void SpeedBoostMultipliesVelocity(float speed, bool once, float expected)
+    public void SpeedBoostMultipliesVelocityAndOnlyATaggedBodyUsesItUp(float speed, bool once, float expected)
     {
         var n = Neb(NebulaType.SpeedBoost, Vector3.zero, "Player");
         n.OneTimeUse = once;
-        var ship = Body("Player", new Vector3(0, 0, -7), new Vector3(0, 0, speed));
+        Body("Untagged", new Vector3(3, 0, -5), new Vector3(0, 0, 50));
+        var ship = Body("Player", new Vector3(0, 0, -10), new Vector3(0, 0, speed));
         Host.Step(150);
         Assert.Equal(expected, ship.rigidbody.velocity.z, 3);
         Assert.Equal(once, n == null);
