@@ -9,7 +9,7 @@ public class HelperBot : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// The system lies in the world z/y plane: z is used as x and y as y.
-		Vector2 PlayerSys = new Vector2(SpaceObject.Player.transform.position.z - SystemCenter.x, SpaceObject.Player.transform.position.y - SystemCenter.y);
+		Vector2 PlayerSys = new Vector2((SpaceObject.Player.transform.position.z - SystemCenter.x)/SystemSize.x, (SpaceObject.Player.transform.position.y - SystemCenter.y)/SystemSize.y);
 
 		// Only the angle is kept, so the bot starts on the ellipse at the player's bearing; a
 		// negative x adds 180, as in Update.
@@ -32,8 +32,8 @@ public class HelperBot : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if(SpaceObject.Player != null){
-			Vector2 PlayerSys = new Vector2(SpaceObject.Player.transform.position.z - SystemCenter.x, SpaceObject.Player.transform.position.y - SystemCenter.y);
-			Vector2 curSys = new Vector2(transform.position.z - SystemCenter.x, transform.position.y - SystemCenter.y);
+			Vector2 PlayerSys = new Vector2((SpaceObject.Player.transform.position.z - SystemCenter.x)/SystemSize.x, (SpaceObject.Player.transform.position.y - SystemCenter.y)/SystemSize.y);
+			Vector2 curSys = new Vector2((transform.position.z - SystemCenter.x)/SystemSize.x, (transform.position.y - SystemCenter.y)/SystemSize.y);
 			
 			float angleP = Mathf.Atan(PlayerSys.y/PlayerSys.x)*180/Mathf.PI;
 			float curAngle = Mathf.Atan(curSys.y/curSys.x)*180/Mathf.PI;

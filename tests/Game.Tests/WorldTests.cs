@@ -241,6 +241,18 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void HelperBotOnAnEllipseReachesThePlayersBearingAndStays()
+    {
+        var player = Player(OnRing(22, 300));
+        var bot = Bot();
+        bot.SystemSize = new Vector2(200, 150);
+        Host.Step(1);
+        player.transform.position = OnRing(60, 300);
+        Host.Step(200);
+        Near(OnRing(60, 1) - OnRing(0, 0), (bot.transform.position - OnRing(0, 0)).normalized, 0.01f);
+    }
+
+    [Fact]
     public void HelperBotThrowsTouchingPlayerTowardItsPlanet()
     {
         var planet = Make("Planet", OnRing(0, 0), typeof(Planet2D)).GetComponent<Planet2D>();
