@@ -87,8 +87,9 @@ public class SpaceCam : MonoBehaviour
 			}
 		}
 
-		// interactionTimer is reset by mouse input but never counts up here, so this reset only
-		// follows if something else raises it.
+		// interactionTimer counts steps since the last mouse input; past TimeUntilAutoCam the
+		// camera resets itself.
+		interactionTimer++;
 		if (interactionTimer > TimeUntilAutoCam) {
 			reset ();
 		}

@@ -270,4 +270,19 @@ public class PrototypeTests : GameTest
         Assert.Equal(c.DistanceFromPlayer, c.transform.localPosition);
         Assert.Equal(38.336f, c.transform.localEulerAngles.x, 2);
     }
+
+    [Fact]
+    public void SpaceCamResetsItselfAfterTimeUntilAutoCamIdleSteps()
+    {
+        var c = Cam(Flyer(Vector3.zero));
+        c.MaxAutoZoomDistance = 0;
+        Host.SetMouse(new Vector3(1200, 360, 0), false);
+        Host.Step();
+        Host.SetMouse(new Vector3(640, 360, 0), false);
+        Host.Step(c.TimeUntilAutoCam);
+        Assert.NotEqual(c.DistanceFromPlayer, c.transform.localPosition);
+        Host.Step();
+        Assert.Equal(c.DistanceFromPlayer, c.transform.localPosition);
+        Assert.Equal(38.336f, c.transform.localEulerAngles.x, 2);
+    }
 }
