@@ -16,6 +16,7 @@ public class HelperBotTrigger : MonoBehaviour {
 
 	void OnTriggerEnter(Collider collider) {
 		if(collider.gameObject.tag == "Player"){
+			Helper.gameObject.SetActive(true);
 			// Removes only this component, not the object, so it reacts to the first player entry
 			// only.
 			Destroy(this);

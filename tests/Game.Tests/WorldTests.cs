@@ -268,6 +268,22 @@ public class WorldTests : GameTest
         Assert.NotNull(GameObject.Find("HelperBotTrigger"));
     }
 
+    [Fact]
+    public void HelperBotTriggerBringsInItsBotOnThePlayersEntryOnly()
+    {
+        var zone = Zone<HelperBotTrigger>(OnRing(30, 80), 8);
+        var bot = zone.Helper = Bot();
+        bot.gameObject.SetActive(false);
+        Body("Untagged", OnRing(30, 79), Vector3.zero);
+        var player = Player(OnRing(0, 80));
+        Host.Step(2);
+        Assert.False(bot.gameObject.activeSelf);
+        player.transform.position = OnRing(30, 82);
+        Host.Step(2);
+        Assert.True(bot.gameObject.activeSelf);
+        Near(OnRing(30, 50), bot.transform.position, 0.5f);
+    }
+
     [Theory]
     [InlineData(-1f, 5f, 16f)]
     [InlineData(30f, 30f, 30f)]
