@@ -61,11 +61,12 @@ public class WorldTests : GameTest
     [Theory]
     [InlineData(4f, false, 10f)]
     [InlineData(8f, true, 16f)]
-    public void SpeedBoostMultipliesVelocity(float speed, bool once, float expected)
+    public void SpeedBoostMultipliesVelocityAndOnlyATaggedBodyUsesItUp(float speed, bool once, float expected)
     {
         var n = Neb(NebulaType.SpeedBoost, Vector3.zero, "Player");
         n.OneTimeUse = once;
-        var ship = Body("Player", new Vector3(0, 0, -7), new Vector3(0, 0, speed));
+        Body("Untagged", new Vector3(3, 0, -5), new Vector3(0, 0, 50));
+        var ship = Body("Player", new Vector3(0, 0, -10), new Vector3(0, 0, speed));
         Host.Step(150);
         Assert.Equal(expected, ship.rigidbody.velocity.z, 3);
         Assert.Equal(once, n == null);
@@ -240,6 +241,18 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void HelperBotOnAnEllipseReachesThePlayersBearingAndStays()
+    {
+        var player = Player(OnRing(22, 300));
+        var bot = Bot();
+        bot.SystemSize = new Vector2(200, 150);
+        Host.Step(1);
+        player.transform.position = OnRing(60, 300);
+        Host.Step(200);
+        Near(OnRing(60, 1) - OnRing(0, 0), (bot.transform.position - OnRing(0, 0)).normalized, 0.01f);
+    }
+
+    [Fact]
     public void HelperBotThrowsTouchingPlayerTowardItsPlanet()
     {
         var planet = Make("Planet", OnRing(0, 0), typeof(Planet2D)).GetComponent<Planet2D>();
@@ -253,6 +266,22 @@ public class WorldTests : GameTest
         Near((OnRing(0, 0) - player.transform.position).normalized, player.rigidbody.velocity.normalized, 0.1f);
         Assert.False(zone);
         Assert.NotNull(GameObject.Find("HelperBotTrigger"));
+    }
+
+    [Fact]
+    public void HelperBotTriggerBringsInItsBotOnThePlayersEntryOnly()
+    {
+        var zone = Zone<HelperBotTrigger>(OnRing(30, 80), 8);
+        var bot = zone.Helper = Bot();
+        bot.gameObject.SetActive(false);
+        Body("Untagged", OnRing(30, 79), Vector3.zero);
+        var player = Player(OnRing(0, 80));
+        Host.Step(2);
+        Assert.False(bot.gameObject.activeSelf);
+        player.transform.position = OnRing(30, 82);
+        Host.Step(2);
+        Assert.True(bot.gameObject.activeSelf);
+        Near(OnRing(30, 50), bot.transform.position, 0.5f);
     }
 
     [Theory]
