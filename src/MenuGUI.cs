@@ -206,11 +206,13 @@ public class MenuGUI : MonoBehaviour {
 			if(b < buttons.Count && b/ButtonsAcross == targetButton/ButtonsAcross){
 				targetButton = b;
 			}
+			clockwise = true;
 		}else if(XboxInputX < 0f){
 			int b = targetButton - 1;
 			if(b >= 0 && b/ButtonsAcross == targetButton/ButtonsAcross){
 				targetButton = b;
 			}
+			clockwise = false;
 		}
 
 		double XboxInputY = Input.GetAxis("XboxLeftAnalogVertical");
@@ -220,11 +222,13 @@ public class MenuGUI : MonoBehaviour {
 			if(b >= 0){
 				targetButton = b;
 			}
+			clockwise = false;
 		}else if(XboxInputY < 0f){
 			int b = targetButton + ButtonsAcross;
 			if(b < buttons.Count){
 				targetButton = b;
 			}
+			clockwise = true;
 		}
 
 		if(Input.GetKey(KeyCode.D)){
@@ -303,8 +307,6 @@ public class MenuGUI : MonoBehaviour {
 			rotateTimer += rotAmount;
 
 			if(rotateTimer >= buttonGap){
-				// Trims the last step so each turn is exactly buttonGap degrees.
-				rotAmount -= rotateTimer - buttonGap;
 				rotateTimer = 0;
 				rotating = false;
 			}
@@ -314,6 +316,9 @@ public class MenuGUI : MonoBehaviour {
 			}else{
 				menuHolder.transform.Rotate(transform.forward, -rotAmount);
 			}
+			// A finished turn leaves the selected button at the top, as Start sets it.
+			if(!rotating)
+				menuHolder.transform.rotation = Quaternion.AngleAxis(buttonGap*targetButton, transform.forward);
 		}
 
 		if(!HelpMenu.Paused){

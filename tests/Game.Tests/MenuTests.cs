@@ -141,6 +141,29 @@ public class MenuTests : GameTest
     }
 
     [Theory]
+    [InlineData(1, "XboxLeftAnalogHorizontal", 1, 1)]
+    [InlineData(0, "XboxLeftAnalogVertical", -1, 2)]
+    public void StickLeavesTheSelectedPlanetUnderStart(int last, string axis, float v, int expected)
+    {
+        PlayerPrefs.SetInt(MenuGUI.LastLevel, last);
+        Host.AddLevel("MainMenu", () => Menu(3));
+        Host.AddLevel("L" + expected, () => { });
+        Host.LoadFirstLevel();
+        Host.Step(3);
+        Key(KeyCode.A, last > 0);
+        Host.Step();
+        Key(KeyCode.A, false);
+        Host.Step(30);
+        Host.SetAxis(axis, v);
+        Host.Step(30);
+        Assert.Equal(expected, Selected());
+        AtTop(expected);
+        Key(KeyCode.Space, true);
+        Host.Step();
+        Assert.Equal("L" + expected, Application.loadedLevelName);
+    }
+
+    [Theory]
     [InlineData("space", 0, 0, "L0", 1)]
     [InlineData("click", 90, 1, "L1", 2)]
     [InlineData("tap", 0, 2, "L2", 2)]
