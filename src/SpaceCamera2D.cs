@@ -177,9 +177,9 @@ public class SpaceCamera2D : MonoBehaviour
         }
         else
         {
-            // Victory needs every registered sun to pass CheckVictory, so an empty Suns list
-            // counts as victory at once.
-            Victory = true;
+            // Victory needs at least one registered sun, and every one of them to pass
+            // CheckVictory.
+            Victory = SpaceObject.Suns.Count > 0;
             foreach (Star star in SpaceObject.Suns)
             {
                 if (!star.CheckVictory())

@@ -138,6 +138,18 @@ public class StarTests : PlayScene
         Assert.Equal("MainMenu", Application.loadedLevelName);
     }
 
+    [Fact]
+    public void SunWithoutStarsIsNoCameraVictory()
+    {
+        Obj("Sun", new Vector3(0, 0, 300), 10, typeof(SphereCollider), typeof(MeshRenderer), typeof(AudioSource), typeof(Sun2D)).renderer.material = new Material();
+        for (int i = 0; i < 250; i++)
+        {
+            Host.Step();
+            Assert.DoesNotContain(Host.Gui, r => r.Text == "VICTORY!");
+        }
+        Assert.Null(Application.loadedLevelName);
+    }
+
     [Theory]
     [InlineData(150, 0, 1280, 360)]
     [InlineData(-150, 0, 0, 360)]
