@@ -144,6 +144,8 @@ public class SpaceCamera2D : MonoBehaviour
     public void OnCollectStarPiece(CollectionInfo info)
     {
         mFollow = false;
+        ViewTimer = 0;
+        MessageSent = false;
         mTargetPos = new Vector2(info.Sun.transform.position.z, info.Sun.transform.position.y);
         Star sun = info.Sun.GetComponent("Star") as Star;
         if (sun)

@@ -113,9 +113,23 @@ public class StarTests : PlayScene
         Assert.Equal(new[] { true, false }, gens.Select(g => g.Alive));
         Assert.Equal(20, gens[0].PlanetEnergy);
         Assert.Equal(cam.Sungrowing, Host.Played(cam.audio).Single());
-        Host.Step(100);
+        Host.Step(260);
         Assert.Equal(body.transform.position + new Vector3(50, 0, 0), cam.transform.position);
         Assert.Equal(60, cam.camera.orthographicSize);
+    }
+
+    [Fact]
+    public void PieceCollectedDuringAFlyOverStillWakesItsPlanets()
+    {
+        Star a = Sun(new Vector3(0, 0, 300), 3), b = Sun(new Vector3(0, 0, -300), 3);
+        var gen = Planet(new Vector3(0, -300, 0), false);
+        Condition(gen.gameObject, b, 1);
+        Host.Step();
+        a.AddStarPiece(1);
+        Host.Step(260);
+        b.AddStarPiece(1);
+        Host.Step(400);
+        Assert.True(gen.Alive);
     }
 
     [Fact]
