@@ -49,10 +49,11 @@ public class StarPiece : MonoBehaviour {
 			Vector3 Obj = SpaceCamera2D.Cam.WorldToScreenPoint(transform.position);
 			Obj.y = Screen.height - Obj.y; //inverse y coordinates for gui drawing
 			Vector3 Player = SpaceCamera2D.Cam.WorldToScreenPoint(collider.transform.position);
+			Player.y = Screen.height - Player.y;
 			// Same screen x gives an undefined slope, so the marker is pinned to the top or bottom
-			// centre instead.
+			// edge at the player's x instead.
 			if(Player.x-Obj.x == 0){ //handles slopes with 0 and infinity
-				pos.x = Screen.width/2;
+				pos.x = Player.x;
 				if(Player.y > Obj.y){
 					pos.y = 0.0f;
 				}else{
@@ -61,7 +62,7 @@ public class StarPiece : MonoBehaviour {
 			}else{
 				float slope = (Player.y-Obj.y)/(Player.x-Obj.x);
 				if(slope == 0.0f){
-					pos.y = Screen.height/2;
+					pos.y = Player.y;
 					if(Player.x<Obj.x){
 						pos.x = Screen.width;
 					}else{

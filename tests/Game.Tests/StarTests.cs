@@ -165,16 +165,22 @@ public class StarTests : PlayScene
     }
 
     [Theory]
-    [InlineData(150, 0, 1280, 360)]
-    [InlineData(-150, 0, 0, 360)]
-    [InlineData(0, 100, 640, 0)]
-    [InlineData(50, 0, -1, -1)]
-    public void OffScreenPieceGetsAMarkerWhereThePlayerLineMeetsTheEdge(float z, float y, float x, float gy)
+    [InlineData(150, 0, 1280, 360, 0)]
+    [InlineData(-150, 0, 0, 360, 0)]
+    [InlineData(0, 100, 640, 0, 0)]
+    [InlineData(50, 0, -1, -1, 0)]
+    [InlineData(-120, 30, 0, 180, 1)]
+    [InlineData(-20, -100, 630.77f, 720, 1)]
+    public void OffScreenPieceGetsAMarkerWhereThePlayerLineMeetsTheEdge(float z, float y, float x, float gy, float off)
     {
         var piece = Piece(Sun(new Vector3(0, 0, 1000), 3), new Vector3(0, y, z));
-        Host.Step(2);
-        var marks = Host.Gui.Where(r => r.Texture == piece.ShineGUI).Select(r => r.Rect);
-        Assert.Equal(x < 0 ? new Rect[0] : new[] { new Rect(x - 40, gy - 40, 80, 80) }, marks);
+        Host.Step();
+        cam.enabled = off == 0;
+        body.transform.position = new Vector3(0, 30, 40) * off;
+        Host.Step();
+        var marks = Host.Gui.Where(r => r.Texture == piece.ShineGUI).Select(r => new Vector3(r.Rect.x + 40 - x, r.Rect.y + 40 - gy, r.Rect.width - 80)).ToList();
+        Assert.Equal(x >= 0, marks.Any());
+        Assert.All(marks, d => Assert.True(d.magnitude < 0.01f, d.ToString()));
         body.transform.position = new Vector3(0, 0, -500);
         Host.Step();
         Assert.DoesNotContain(Host.Gui, r => r.Texture == piece.ShineGUI);
