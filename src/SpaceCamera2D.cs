@@ -144,6 +144,8 @@ public class SpaceCamera2D : MonoBehaviour
     public void OnCollectStarPiece(CollectionInfo info)
     {
         mFollow = false;
+        ViewTimer = 0;
+        MessageSent = false;
         mTargetPos = new Vector2(info.Sun.transform.position.z, info.Sun.transform.position.y);
         Star sun = info.Sun.GetComponent("Star") as Star;
         if (sun)
@@ -177,9 +179,9 @@ public class SpaceCamera2D : MonoBehaviour
         }
         else
         {
-            // Victory needs every registered sun to pass CheckVictory, so an empty Suns list
-            // counts as victory at once.
-            Victory = true;
+            // Victory needs at least one registered sun, and every one of them to pass
+            // CheckVictory.
+            Victory = SpaceObject.Suns.Count > 0;
             foreach (Star star in SpaceObject.Suns)
             {
                 if (!star.CheckVictory())
