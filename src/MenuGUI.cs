@@ -307,6 +307,8 @@ public class MenuGUI : MonoBehaviour {
 			rotateTimer += rotAmount;
 
 			if(rotateTimer >= buttonGap){
+				// Trims the last step so each turn is exactly buttonGap degrees.
+				rotAmount -= rotateTimer - buttonGap;
 				rotateTimer = 0;
 				rotating = false;
 			}
