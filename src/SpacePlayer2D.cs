@@ -619,9 +619,9 @@ public class SpacePlayer2D : MonoBehaviour
 		{
 			mAnimator.SetBool("Jumped", true);
 			rigidbody.drag = drag;
-			// The impulse is along local z. On a planet, standUp points local z away from the
+			// The impulse is along local y. On a planet, standUp points local y away from the
 			// surface.
-			rigidbody.AddRelativeForce(new Vector3(0, 0, JumpSpeed), ForceMode.Impulse);
+			rigidbody.AddRelativeForce(new Vector3(0, JumpSpeed, 0), ForceMode.Impulse);
 			if (jumpNoise)
 				audio.PlayOneShot(jumpNoise);
 

@@ -200,9 +200,10 @@ public class EnemyTests : GameTest
         Host.Step(5);
         Assert.Contains(d.gameObject, SpaceObject.Enemies);
         Assert.True(d.transform.position.z > 0);
-        // walking gains Gravity/250 per step; the jump is 1.5 x the 24 units up to the other planet
-        if (jumps) Assert.InRange(d.rigidbody.velocity.magnitude, 35.5f, 37);
-        else Assert.InRange(d.rigidbody.velocity.magnitude, 1.5f, 1.7f);
+        // walking gains Gravity/250 per step; the jump goes up the ray and reaches the other planet
+        if (!jumps) Assert.InRange(d.rigidbody.velocity.magnitude, 1.5f, 1.7f);
+        for (int i = 0; i < 50 && Vector3.Distance(d.transform.position, above.transform.position) > 6.5f; i++) Host.Step();
+        Assert.Equal(jumps, Vector3.Distance(d.transform.position, above.transform.position) < 6.5f);
     }
 
     [Fact]

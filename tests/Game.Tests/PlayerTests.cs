@@ -137,15 +137,15 @@ public class PlayerTests : GameTest
     public void JumpButtonTouchGivesOneImpulse(float y, int jumps)
     {
         var p = OnSurface();
-        float v0 = p.rigidbody.velocity.magnitude;
         Touch(375, y, TouchPhase.Began);
         Touch(375, y, TouchPhase.Stationary);
-        Assert.Equal(jumps == 1, p.rigidbody.velocity.magnitude - v0 > 25);
+        // a jump leaves the surface, moving mostly outward
+        Assert.Equal(jumps == 1, p.transform.position.magnitude > 21.3f && Vector3.Dot(p.rigidbody.velocity.normalized, p.transform.position.normalized) > 0.9f);
         Touch(375, y, TouchPhase.Stationary, 5);
         Assert.Equal(jumps, Host.Played(p.audio).Count);
         Assert.Equal(jumps == 1, p.GetComponent<Animator>().GetBool("Jumped"));
         Host.SetTouches();
-        Host.Step();
+        Host.Step(15);
         Touch(375, y, TouchPhase.Began, 2);
         Assert.Equal(2 * jumps, Host.Played(p.audio).Count);
     }
