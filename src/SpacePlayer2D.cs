@@ -59,8 +59,11 @@ public class SpacePlayer2D : MonoBehaviour
 		// FixedUpdate uses mAnimator with no null check, so this object needs an Animator.
 		mAnimator = gameObject.GetComponent<Animator>() as Animator;
 
-		SpaceObject.Player = gameObject;
-		SpaceObject.PlayerScript = this;
+		if (!(this is PlanetDweller))
+		{
+			SpaceObject.Player = gameObject;
+			SpaceObject.PlayerScript = this;
+		}
 
 		// The Rigidbody's configured drag becomes the base value. Deceleration multiplies it and
 		// Jump restores it.

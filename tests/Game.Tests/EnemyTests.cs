@@ -207,6 +207,17 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void DwellerMadeAfterThePlayerIsNotThePlayer()
+    {
+        Planet(Vector3.zero, 40, 100);
+        var p = Player(new Vector3(0, 25, 0));
+        Dweller(new Vector3(0, -21.01f, 0));
+        Host.Step(40);
+        Assert.Same(p, SpaceObject.Player);
+        Assert.True(p.GetComponent<SpacePlayer2D>().OnPlanetSurface());
+    }
+
+    [Fact]
     public void DwellerEatsEnergyTurnsAtThePlayerAndJumpsAtLooseEnergy()
     {
         var home = Planet(Vector3.zero, 40, 100);
