@@ -212,6 +212,7 @@ public class EnemyTests : GameTest
         Planet(Vector3.zero, 40, 100);
         var p = Player(new Vector3(0, 25, 0));
         Dweller(new Vector3(0, -21.01f, 0));
+        Make("Controls", Vector3.zero, typeof(TabletInput));
         Host.Step(40);
         Assert.Same(p, SpaceObject.Player);
         Assert.True(p.GetComponent<SpacePlayer2D>().OnPlanetSurface());
