@@ -107,12 +107,12 @@ public class EnergyCollectState : StateMachineState
 			}
 		}
 		
-		// No energy within mMaxDetect also switches to bounty seek.
+		// No energy within mMaxDetect switches back to planet seek.
 		if(!LocalSpot)
 		{
 			foreach(KeyValuePair<TransitionType, StateMachineTransition> istransition in mTransitions)
 			{
-				if(istransition.Key == TransitionType.BOUNTY_SEEK_TRANSITION)
+				if(istransition.Key == TransitionType.PLANET_SEEK_TRANSITION)
 				{
 					return istransition.Value;
 				}

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -128,6 +129,26 @@ public class AiTests : GameTest
         Assert.Equal("ENERGY_COLLECT", State(u));
         Host.Step(2);
         Assert.Equal("OBSTACLE_AVOID", State(u));
+    }
+
+    [Fact]
+    public void UnitsGoBackToPlanetSeekingWhenTheirOrbDisperses()
+    {
+        Planet(new Vector3(0, 0, 100), 4, 1);
+        Planet(new Vector3(0, 0, 150), 4, 1);
+        var us = new[] { typeof(StateMachineCreator), typeof(StateMachineInit) }.Select((t, k) => Unit(new Vector3(0, 60 * k - 30, 0), typeof(StateMachine), t)).ToArray();
+        foreach (var u in us) Orb(u.transform.position + new Vector3(0, 0, -10)).GetComponent<Energy>().DispersalRate = 0.1f;
+        var seen = new[] { "", "" };
+        for (int i = 0; i < 60; i++)
+        {
+            Host.Step();
+            for (int k = 0; k < 2; k++) if (!seen[k].EndsWith(State(us[k]) + " ")) seen[k] += State(us[k]) + " ";
+        }
+        foreach (var k in new[] { 0, 1 })
+        {
+            Assert.Equal("ENERGY_COLLECT PLANET_SEEK ", seen[k]);
+            Assert.True(us[k].rigidbody.velocity.z > 0);
+        }
     }
 
     [Fact]
