@@ -132,6 +132,17 @@ public class Energy : MonoBehaviour
             Destroy(gameObject);
             CurrentGenerator = gen;
         }
+
+        EnergyCollector collector = collision.gameObject.GetComponent("EnergyCollector") as EnergyCollector;
+
+        // A natural orb flies to the HUD as an EnergyGUI, which credits the collector; the player's stay.
+        if (collector && energyGUI && !playerGenesis)
+        {
+            EnergyGUI gui = Instantiate(energyGUI) as EnergyGUI;
+            gui.transform.position = transform.position;
+            gui.SetValue(Value, collector);
+            Destroy(gameObject);
+        }
     }
     public void none(Collision collision)
     {

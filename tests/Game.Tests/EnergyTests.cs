@@ -360,6 +360,33 @@ public class EnergyTests : PlayScene
     }
 
     [Fact]
+    public void PlanetOrbTouchingThePlayerFliesToTheHudButBoostOrbsDoNot()
+    {
+        Cam();
+        var ec = Player(new Vector3(0, 30, 0), 1);
+        ec.EnergyObj.GetComponent<Energy>().energyGUI = Host.MakePrefab(Make("Gui", Vector3.zero, typeof(EnergyGUI))).GetComponent<EnergyGUI>();
+        var gen = Planet(new Vector3(0, 0, 300), true);
+        gen.EnergyOrb = ec.EnergyObj;
+        gen.EnergyProduced = 2;
+        gen.TimeToGenerate = 0.1f;
+        Host.Step(6);
+        var orb = gen.transform.GetChild(0);
+        orb.position = ec.transform.position + new Vector3(0, 0, 1.05f);
+        Host.Step(2);
+        var gui = GameObject.Find("Gui(Clone)");
+        Assert.False(orb);
+        Assert.True(gui.transform.position.z < -5);
+        Host.Step(20);
+        Assert.False(gui);
+        Assert.Equal(3, ec.CollectedEnergy);
+        Drag(800, 400, 900, 300);
+        ec.transform.position = SpaceObject.Energies.First(e => e.transform.lossyScale.x == 1).transform.position + new Vector3(0, 1.4f, 0);
+        Host.Step(30);
+        Assert.Equal(2, ec.CollectedEnergy);
+        Assert.Equal(new[] { ec.bing, ec.bing }, Host.Played(ec.audio));
+    }
+
+    [Fact]
     public void SunDrainsAndItsSizeGravityGlowAndIconFollowItsEnergy()
     {
         var sun = Sun(Vector3.zero, 10, 0.09f);
