@@ -344,22 +344,6 @@ public class EnergyTests : PlayScene
     }
 
     [Fact]
-    public void EnergyGuiFliesToTopLeftThenCreditsTheCollector()
-    {
-        Cam();
-        var ec = Player(new Vector3(0, 200, 0), 0);
-        var gui = Make("Gui", new Vector3(50, 0, 0), typeof(EnergyGUI)).GetComponent<EnergyGUI>();
-        gui.SetValue(2, ec);
-        Host.Step(5);
-        Assert.Equal(0, ec.CollectedEnergy);
-        Assert.True(gui.transform.position.z < -20 && gui.transform.position.y > 10);
-        Host.Step(20);
-        Assert.False(gui);
-        Assert.Equal(2, ec.CollectedEnergy);
-        Assert.Equal(ec.bing, Host.Played(ec.audio).Single());
-    }
-
-    [Fact]
     public void PlanetOrbTouchingThePlayerFliesToTheHudButBoostOrbsDoNot()
     {
         Cam();
@@ -375,6 +359,7 @@ public class EnergyTests : PlayScene
         Host.Step(2);
         var gui = GameObject.Find("Gui(Clone)");
         Assert.False(orb);
+        Assert.Equal(1, ec.CollectedEnergy);
         Assert.True(gui.transform.position.z < -5);
         Host.Step(20);
         Assert.False(gui);
