@@ -135,7 +135,7 @@ public class Energy : MonoBehaviour
 
         EnergyCollector collector = collision.gameObject.GetComponent("EnergyCollector") as EnergyCollector;
 
-        // A natural orb flies to the HUD as an EnergyGUI, which credits the collector; the player's stay.
+        // A natural orb flies to the HUD as an EnergyGUI, which credits the collector; a boost's own orbs stay.
         if (collector && energyGUI && !playerGenesis)
         {
             EnergyGUI gui = Instantiate(energyGUI) as EnergyGUI;
