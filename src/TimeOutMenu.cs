@@ -112,8 +112,6 @@ public class TimeOutMenu : MonoBehaviour
 			if(Input.anyKey || Input.touchCount > 0)
 			{
 				HelpMenu.Paused = false;
-				// Cleared here too, or the next Update would set HelpMenu.Paused again.
-				display = false;
 				PlayerPrefs.SetInt(PlayVideo, 0);
 			}
 		}
