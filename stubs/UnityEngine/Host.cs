@@ -58,7 +58,6 @@ namespace UnityEngine
         /// <summary>One frame: Awake, Start, FixedUpdate and the physics step (not while paused), Update, OnGUI as a layout pass and a repaint pass, destroys, a pending level load.</summary>
         public static void Step()
         {
-            RunAwakes();
             if (Time.timeScale != 0)
             {
                 RunStarts();
