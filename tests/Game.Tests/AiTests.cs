@@ -61,8 +61,6 @@ public class AiTests : GameTest
         return e;
     }
 
-    static void Press(KeyCode key) { Key(key, true); Host.Step(); Key(key, false); Host.Step(); }
-
     static float Height(GameObject u, GameObject planet) { return Vector3.Distance(u.transform.position, planet.transform.position); }
 
     [Fact]

@@ -48,11 +48,6 @@ public class EnemyTests : GameTest
         return g;
     }
 
-    static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f)
-    {
-        Assert.True(Vector3.Distance(expected, actual) < tolerance, expected + " vs " + actual);
-    }
-
     [Theory]
     [InlineData(false, 40)]
     [InlineData(true, -40)]

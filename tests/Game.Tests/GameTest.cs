@@ -37,7 +37,21 @@ public abstract class GameTest : IDisposable
         return go;
     }
 
+    protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f)
+    {
+        Assert.True(Vector3.Distance(expected, actual) < tolerance, expected + " vs " + actual);
+    }
+
     protected static void Key(KeyCode key, bool down) { Host.SetKey(key, down); }
+
+    /// <summary>A key held for one frame, then the frame after its release.</summary>
+    protected static void Press(KeyCode key)
+    {
+        Key(key, true);
+        Host.Step();
+        Key(key, false);
+        Host.Step();
+    }
 
     /// <summary>A left click at a screen point (y up from the bottom) for one frame.</summary>
     protected static void Click(float x, float y)

@@ -32,14 +32,6 @@ public class PrototypeTests : GameTest
         return cam;
     }
 
-    static void Press(KeyCode key)
-    {
-        Key(key, true);
-        Host.Step();
-        Key(key, false);
-        Host.Step();
-    }
-
     static SpacePlayer Flyer(Vector3 pos)
     {
         var go = Make("Player", pos, typeof(Rigidbody), typeof(SpacePlayer));

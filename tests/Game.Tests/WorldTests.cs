@@ -30,11 +30,6 @@ public class WorldTests : GameTest
         return n;
     }
 
-    static void Near(Vector3 expected, Vector3 actual, float tol = 0.05f)
-    {
-        Assert.True((expected - actual).magnitude < tol, expected + " vs " + actual);
-    }
-
     static Vector3 OnRing(float deg, float r)
     {
         float a = deg * Mathf.Deg2Rad;
