@@ -90,7 +90,9 @@ public class BountySeekState : StateMachineState {
 		
 		foreach(Planet2D planet in SpaceObject.Planets) {
 			float Dist = ( Vector3.Distance(unit.transform.position,planet.transform.position));
-			int bounty = planet.getGenerator().getSurfaceEnergy();
+			int bounty = 0;
+			if(planet.getGenerator() != null)
+				bounty = planet.getGenerator().getSurfaceEnergy();
 			
 			if(bounty >= BestPlanetBounty && Dist <= ShortestDist) {
 				RaycastHit hit;

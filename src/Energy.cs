@@ -78,7 +78,7 @@ public class Energy : MonoBehaviour
     {
         Vector3 motion = rigidbody.velocity;
         
-        if (motion != transform.eulerAngles)
+        if (motion != Vector3.zero)
         {
             //down is 'forward when coming out of basic enenergy generation, so thats our pointer thats going backwards
             transform.rotation = Quaternion.LookRotation(motion * -1);
@@ -123,14 +123,12 @@ public class Energy : MonoBehaviour
 
         EnergyGenerator gen = collision.gameObject.GetComponent("EnergyGenerator") as EnergyGenerator;
 
-        // CurrentGenerator is set after Destroy, so OnDestroy, which runs later, takes back the
-        // surface count added here.
+        // The orb is taken in, so the surface count added here stays with the generator.
         if(gen)
         {
             gen.ChangeSurfaceEnergy( 1 );
             gen.AddEnergyToPlanet( Value, playerGenesis );
             Destroy(gameObject);
-            CurrentGenerator = gen;
         }
 
         EnergyCollector collector = collision.gameObject.GetComponent("EnergyCollector") as EnergyCollector;

@@ -13,11 +13,17 @@ public class EnergyGUI : MonoBehaviour
     public static float ScaleFactor = 0.1f;
     protected EnergyCollector Collector;
 
-    protected Vector3 goal = new Vector3(20, Camera.main.pixelHeight - 20, 0);
+    protected Vector3 goal;
 
     protected float speed = 6;
 
     protected float arriveDistance = 3;
+
+    // Camera.main may not be read while the component is being constructed, so the goal is set here.
+    void Awake()
+    {
+        goal = new Vector3(20, Camera.main.pixelHeight - 20, 0);
+    }
 
     // Update is called once per frame
     void Update()

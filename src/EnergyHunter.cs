@@ -89,7 +89,7 @@ public class EnergyHunter : MonoBehaviour {
 			}
 		
 			// Planets 1000 or more units away are never chosen; the previous target is kept if
-			// every planet is far or recently visited.
+			// every planet is far or recently visited, and with none the hunter waits.
 			float smallest = 1000;
 			float nd;
 			foreach(Planet2D p in SpaceObject.Planets){
@@ -111,7 +111,7 @@ public class EnergyHunter : MonoBehaviour {
 			}
 
 			// A collision with the target counts as arriving even outside ArriveDistance.
-			if(Vector3.Distance(transform.position,target.transform.position) < ArriveDistance || collisionOverride){
+			if(target != null && (Vector3.Distance(transform.position,target.transform.position) < ArriveDistance || collisionOverride)){
 				collisionOverride = false;
 				latestPlanets.Add(target);
 				// Keeps only the last PlanetBuffer planets, so the hunter cannot bounce between
@@ -165,10 +165,11 @@ public class EnergyHunter : MonoBehaviour {
 
 	void faceMovement(){
 
-		// LookRotation on a zero velocity gives the identity rotation and logs a warning.
+		// LookRotation on a zero velocity gives the identity rotation and logs a warning, so a
+		// hunter at rest keeps its rotation.
 		Vector3 dir = rigidbody.velocity;
 
-		if(dir != transform.eulerAngles){
+		if(dir != Vector3.zero){
 		transform.rotation = Quaternion.LookRotation(dir);
 		}
 	}

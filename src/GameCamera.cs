@@ -102,7 +102,7 @@ public class GameCamera : MonoBehaviour {
 	private void switchPos(int dir){
 		currentIndex+= dir;
 		if(currentIndex >= CameraPositions.Count){
-			currentIndex = 0;
+			currentIndex -= CameraPositions.Count;
 		}else if(currentIndex < 0){
 			currentIndex = CameraPositions.Count -1;
 		}

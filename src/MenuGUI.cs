@@ -271,7 +271,7 @@ public class MenuGUI : MonoBehaviour {
 				bufferTime = 0;
 
 			// Releasing every direction clears the delay, so the next press acts at once.
-			if(!Input.GetKey(KeyCode.A) && !Input.GetKey(KeyCode.D) && !leftPressed && !rightPressed)
+			if(!Input.GetKey(KeyCode.A) && !Input.GetKey(KeyCode.D) && !leftPressed && !rightPressed && Input.GetAxis("XboxLeftAnalogHorizontal") == 0 && Input.GetAxis("XboxLeftAnalogVertical") == 0)
 				bufferTime = 0;
 
 			if(bufferTime == 0)

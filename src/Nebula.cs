@@ -129,6 +129,8 @@ public class Nebula : MonoBehaviour {
 	
 	void UpdateBehavior()
 	{
+		// An object destroyed inside the zone sends no exit, so it is dropped here.
+		mCurrentObjs.RemoveAll(o => o == null);
 		switch(Type)
 		{
 		case NebulaType.Gelatin:

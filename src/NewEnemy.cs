@@ -112,7 +112,7 @@ public class NewEnemy : MonoBehaviour {
 			// Moves ChaseSpeed units per physics step toward the energy, independent of the frame
 			// time.
 			transform.position -= vVel;
-			if(vVel != transform.eulerAngles)
+			if(vVel != Vector3.zero)
 			{
 				transform.rotation = Quaternion.LookRotation(-vVel);
 			}
@@ -122,7 +122,7 @@ public class NewEnemy : MonoBehaviour {
 			if(Orbiting)
 			{
 				Vector3 vVel = transform.position - OrbitPos;
-                if (vVel != transform.eulerAngles)
+                if (vVel != Vector3.zero)
                 {
 					transform.rotation = Quaternion.LookRotation(-vVel);
                 }
@@ -132,12 +132,15 @@ public class NewEnemy : MonoBehaviour {
 			if(Chasing)
 			{
 				Vector3 vVel = transform.position - OrbitPos;
-				if(vVel != transform.eulerAngles)
+				if(vVel != Vector3.zero)
 				{
 					transform.rotation = Quaternion.LookRotation(-vVel);
 				}
-				vVel.Normalize();
-				vVel *= ChaseSpeed;
+				if(vVel.magnitude > ChaseSpeed)
+				{
+					vVel.Normalize();
+					vVel *= ChaseSpeed;
+				}
 				transform.position -= vVel;
 				
 				// Within 3 units of the orbit point the guard snaps back to orbiting.
@@ -181,11 +184,12 @@ public class NewEnemy : MonoBehaviour {
 		if(vForce.magnitude > 0)
 		{
 			// The force field shows only when the push exceeds a quarter of AntiGravity; it is
-			// scaled to half the distance to the player.
+			// scaled to half the distance to the player, and its sound starts as it turns on.
 			if(vForce.magnitude > AntiGravity/4)
 			{	
+				if(!ForceField.activeSelf)
+					audio.PlayOneShot(sound);
 				ForceField.SetActive(true);
-				audio.PlayOneShot(sound);
 				ForceField.transform.localScale = new Vector3(Vector3.Distance(transform.position, SpaceObject.Player.transform.position)/2, Vector3.Distance(transform.position, SpaceObject.Player.transform.position)/2, Vector3.Distance(transform.position, SpaceObject.Player.transform.position)/2);
 			}
 			else

@@ -210,10 +210,9 @@ public class PathFollower : MonoBehaviour {
 			
 			if(mTargetNode >= Path.Count)
 			{
-				// At the end, the target goes back to the second-to-last node, so a looping path
-				// plays back and forth; mTargetNode then counts up again and passes the end on the
-				// next step.
-				mTargetNode = mPrevNode - 1;
+				// At the end, a looping path heads back to the first node and goes round again; any
+				// other path stops on its last node.
+				mTargetNode = 0;
 				if(Loop)
 				{
 					mNodeDist = (Path[mTargetNode] - Path[mPrevNode]).magnitude;

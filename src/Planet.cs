@@ -25,7 +25,8 @@ public class Planet : MonoBehaviour {
 	
 	void FixedUpdate ()
 	{
-		applyGravity();
+		if(this.Player != null)
+			applyGravity();
 	}
 	
 	void applyGravity()

@@ -89,9 +89,7 @@ public class Planet2D : SpaceObject
         {
             if (!woohooPlayed)
             {
-                // Camera.current can be null outside rendering, so this line only holds up because
-                // OnGUI runs while a camera is drawing.
-                AudioSource a = UnityEngine.Camera.current.GetComponent("AudioSource") as AudioSource;
+                AudioSource a = UnityEngine.Camera.main.GetComponent("AudioSource") as AudioSource;
                 if (a)
                 {
                     a.Stop();

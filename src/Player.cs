@@ -15,12 +15,15 @@ public class Player : MonoBehaviour
     public float RotSpeed = 5.0f;
     public float JumpSpeed = 10.0f;
     public float GravityFactor = 30.0f;
+    private static Vector3 sBaseGravity;
 
     void Start()
     {
-        // Physics.gravity is static, so each Player that starts multiplies the global gravity once
-        // more.
-        Physics.gravity *= GravityFactor;
+        // Physics.gravity is static and outlives the scene, so it is scaled from the gravity found
+        // before any Player scaled it, not once more for each Player that starts.
+        if (Physics.gravity != sBaseGravity * GravityFactor)
+            sBaseGravity = Physics.gravity;
+        Physics.gravity = sBaseGravity * GravityFactor;
         if (Cam != null)
         {
             GameCamera camScript = Cam.gameObject.GetComponent("GameCamera") as GameCamera;
@@ -77,10 +80,11 @@ public class Player : MonoBehaviour
         {
             isJumping = false;
         }
-        // One impulse per press: holding Space keeps isJumping true until the key is released.
+        // One impulse per press, and only on the ground: holding Space keeps isJumping true until
+        // the key is released.
         if (Input.GetKey(KeyCode.Space))
         {
-            if (!isJumping)
+            if (!isJumping && rigidbody.velocity.y == 0)
             {
                 this.rigidbody.AddForce(0, JumpSpeed, 0, ForceMode.Impulse);
             }

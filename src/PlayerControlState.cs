@@ -139,7 +139,7 @@ public class PlayerControlState : StateMachineState
 
                         mUnit.rigidbody.AddForce(velocity, ForceMode.Impulse);
                     }
-
+                    mUnit.transform.parent = null;
                 }
 
                 inAtmo = false;
@@ -510,9 +510,8 @@ public class PlayerControlState : StateMachineState
 
     private void faceMovement() {
         var velocity = mUnit.rigidbody.velocity;
-        // This compares a velocity with Euler angles, so the check is nearly always true. A zero
-        // velocity gives a zero look direction.
-        if (velocity != mUnit.transform.eulerAngles) {
+        // A zero velocity would give a zero look direction, so a unit at rest keeps its heading.
+        if (velocity != Vector3.zero) {
             mUnit.transform.rotation = Quaternion.LookRotation(velocity);
         }
     }

@@ -3,7 +3,7 @@ using UnityEngine;
 public class Rotate : MonoBehaviour 
 {
     public float DegreesPerSecond = 9;
-    System.Random rand = new System.Random();
+    static System.Random rand = new System.Random();
     void Start() 
 	{
 		// Next(5, 17) gives 5 to 16 degrees a second; a Max other than -1 replaces it.

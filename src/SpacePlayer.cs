@@ -29,7 +29,7 @@ public class SpacePlayer : MonoBehaviour
 
 	}
 	
-	void Update () 
+	void FixedUpdate () 
 	{
 		handleControllerInput();
 	}
@@ -84,10 +84,10 @@ public class SpacePlayer : MonoBehaviour
 		}
 
 		// Holding Space fires only one impulse, because isJumping stays true until the key is
-		// released.
+		// released; a press in the air fires none.
 		if (Input.GetKey(KeyCode.Space))
 		{
-			if (!isJumping)
+			if (!isJumping && rigidbody.velocity.y == 0)
 				rigidbody.AddRelativeForce(new Vector3(0, JumpSpeed, 0), ForceMode.Impulse);
 			isJumping = true;
 		}
@@ -143,7 +143,8 @@ public class SpacePlayer : MonoBehaviour
 	void faceMovement()
 	{
 		Vector3 newDir = rigidbody.velocity;
-		transform.rotation = Quaternion.LookRotation(newDir);
+		if (newDir != Vector3.zero)
+			transform.rotation = Quaternion.LookRotation(newDir);
 	}
 	
 

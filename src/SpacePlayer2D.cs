@@ -103,6 +103,7 @@ public class SpacePlayer2D : MonoBehaviour
 	void FixedUpdate()
 	{
 		handleTabletInput();
+		handleControllerInput();
 
 		if (OnPlanetSurface())
 		{
@@ -648,9 +649,8 @@ public class SpacePlayer2D : MonoBehaviour
 	{
 		Vector3 newDir = rigidbody.velocity;
 
-		// The velocity vector is compared with the Euler angles. LookRotation of a zero vector is
-		// only applied if this comparison passes.
-		if (newDir != transform.eulerAngles)
+		// LookRotation of a zero vector would reset the rotation, so a player at rest keeps it.
+		if (newDir != Vector3.zero)
 		{
 			transform.rotation = Quaternion.LookRotation(newDir);
 		}
@@ -708,8 +708,8 @@ public class SpacePlayer2D : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The player is placed at the last visited planet's centre with zero velocity and parented to
-	/// it. spawnStart is computed but never used.
+	/// The player is placed at a random point of the last visited planet's surface, half its z scale
+	/// plus 1 from the centre as generated energy is, with zero velocity and parented to it.
 	/// </summary>
 	public void ResetToLastPlanet()
 	{
@@ -718,7 +718,8 @@ public class SpacePlayer2D : MonoBehaviour
 
 		Vector3 spawnStart = new Vector3(0, (Random.value * 2) - 1, (Random.value * 2) - 1);
 		spawnStart.Normalize();
-		transform.position = lastVisited.transform.position;
+		spawnStart *= lastVisited.transform.lossyScale.z/2+1;
+		transform.position = lastVisited.transform.position + spawnStart;
 		rigidbody.velocity = Vector3.zero;
 		transform.parent = lastVisited.transform;
 	}

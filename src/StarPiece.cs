@@ -24,9 +24,8 @@ public class StarPiece : MonoBehaviour {
 	
 	void OnCollisionEnter(Collision collider) {
 		if(collider.gameObject.tag == "Player") {
-			// Sound plays before Destroy so the one-shot is started while the component still
-			// exists.
-			audio.PlayOneShot(collectingNoise);
+			// The sound plays from its own object, which outlives this one.
+			AudioSource.PlayClipAtPoint(collectingNoise, transform.position);
 			if(mSunScript) {
 				mSunScript.AddStarPiece(1);
 			}

@@ -42,12 +42,12 @@ public abstract class StateMachineState
     }
 
     /// <summary>
-    /// Turns the unit to face its velocity. A zero velocity gives a zero look direction.
+    /// Turns the unit to face its velocity; a unit at rest keeps its heading.
     /// </summary>
     protected void faceMovement(GameObject unit)
     {
         var velocity = unit.rigidbody.velocity;
-        if (velocity != unit.transform.eulerAngles)
+        if (velocity != Vector3.zero)
         {
             unit.transform.rotation = Quaternion.LookRotation(velocity);
         }

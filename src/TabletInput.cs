@@ -133,9 +133,8 @@ public class TabletInput : MonoBehaviour
 
     private void TabletModeControls()
     {
-        // The loop body changes mInProgress, which throws on the next MoveNext of a Dictionary
-        // enumeration.
-        foreach (KeyValuePair<TouchType, CustomTouch> pair in mInProgress)
+        // The loop body changes mInProgress, so it walks a copy.
+        foreach (KeyValuePair<TouchType, CustomTouch> pair in new List<KeyValuePair<TouchType, CustomTouch>>(mInProgress))
         {
             if (pair.Key == TouchType.Aim)
             {
@@ -205,7 +204,7 @@ public class TabletInput : MonoBehaviour
                 y.OriginalPosition = t.position;
                 y.ID = t.fingerId;
                 y.Holding = true;
-                mInProgress.Add(y.Type, y);
+                mInProgress[y.Type] = y;
             }
         }
     }

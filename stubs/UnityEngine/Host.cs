@@ -66,13 +66,11 @@ namespace UnityEngine
             }
             RunStarts();
             Broadcast("Update");
-            Camera.drawing = true;
             GUI.repaint = false;
             Broadcast("OnGUI");
             GUI.repaint = true;
             GUI.records.Clear();
             Broadcast("OnGUI");
-            Camera.drawing = false;
             RunDestroys();
             if (pendingLevel >= 0)
             {

@@ -47,6 +47,7 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
         bool active = true;
+        internal static bool constructing;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -70,7 +71,10 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
         {
-            Component c = (Component)Activator.CreateInstance(type);
+            constructing = true;
+            Component c;
+            try { c = (Component)Activator.CreateInstance(type); }
+            finally { constructing = false; }
             c.gameObject = this;
             components.Add(c);
             Host.pendingAwake.Add(c);
@@ -78,19 +82,27 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() where T : class { return GetComponent(typeof(T)) as T; }
+        /// <summary>Like Unity, throws on a destroyed object.</summary>
         public Component GetComponent(Type type)
         {
+            Alive();
             foreach (Component c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
         public Component GetComponent(string type)
         {
+            Alive();
             foreach (Component c in components)
                 if (!c.destroyed)
                     for (Type t = c.GetType(); t != null; t = t.BaseType)
                         if (t.Name == type) return c;
             return null;
+        }
+
+        void Alive()
+        {
+            if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
         }
 
         public T GetComponentInChildren<T>() where T : Component
@@ -172,6 +184,16 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject.SendMessage(methodName, value, options); }
         public void SendMessage(string methodName, SendMessageOptions options) { gameObject.SendMessage(methodName, null, options); }
         internal bool awoken, started;
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class Behaviour : Component

@@ -9,11 +9,12 @@ namespace UnityEngine
     {
         public float orthographicSize = 5;
 
-        /// <summary>The enabled camera tagged MainCamera.</summary>
+        /// <summary>The enabled camera tagged MainCamera; like Unity, it may not be read while a component is being constructed.</summary>
         public static Camera main
         {
             get
             {
+                if (GameObject.constructing) throw new UnityException("get_main is not allowed to be called from a MonoBehaviour constructor");
                 foreach (GameObject go in Host.objects)
                 {
                     if (go.destroyed || go.prefab || !go.activeInHierarchy || go.tag != "MainCamera") continue;
@@ -23,11 +24,6 @@ namespace UnityEngine
                 return null;
             }
         }
-
-        internal static bool drawing;
-
-        /// <summary>The camera the frame is drawn with, the main one, while the OnGUI passes run; null at other times.</summary>
-        public static Camera current { get { return drawing ? main : null; } }
 
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
@@ -127,6 +123,14 @@ namespace UnityEngine
         internal int stops;
         public void PlayOneShot(AudioClip clip) { if (clip != null) played.Add(clip); }
         public void Stop() { stops++; }
+
+        /// <summary>Plays the clip from a new object of its own at the point, so it outlives its caller.</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+        {
+            GameObject go = new GameObject("One shot audio");
+            go.transform.position = position;
+            go.AddComponent<AudioSource>().PlayOneShot(clip);
+        }
     }
 
     public class Animator : Behaviour

@@ -67,8 +67,10 @@ public class AiTests : GameTest
     public void BuiltInUnitMovesBetweenItsFourStates()
     {
         var u = Unit(Vector3.zero, typeof(StateMachine), typeof(StateMachineCreator));
+        u.transform.rotation = Quaternion.Euler(0, 90, 0);
         Host.Step();
         Assert.Equal("PLANET_SEEK", State(u));
+        Assert.Equal(Quaternion.Euler(0, 90, 0), u.transform.rotation);
 
         var rock = Rock(new Vector3(0, 0, 15));
         var orb = Orb(new Vector3(0, 0, 30));
@@ -81,6 +83,7 @@ public class AiTests : GameTest
         Assert.Equal("ENERGY_COLLECT", State(u));
 
         Object.Destroy(orb);
+        Planet(new Vector3(0, 0, 200), 10, 1);
         var rich = Planet(new Vector3(0, 0, -60), 10, 1, 10);
         Host.Step();
         Assert.Equal("BOUNTY_SEEK", State(u));
@@ -183,6 +186,18 @@ public class AiTests : GameTest
         Host.Step(20);
         Assert.NotEqual(z, u.transform.position.z);
         Assert.InRange(Height(u, planet), 20.9f, 21.1f);
+    }
+
+    [Fact]
+    public void PlayerFlyingOffItsPlanetLeavesIt()
+    {
+        var planet = Planet(Vector3.zero, 40, 50, 0);
+        var u = Player(new Vector3(0, 21.5f, 0));
+        Host.Step(20);
+        Assert.Same(planet.transform, u.transform.parent);
+        u.transform.position = new Vector3(0, 40, 0);
+        Host.Step();
+        Assert.Null(u.transform.parent);
     }
 
     [Theory]

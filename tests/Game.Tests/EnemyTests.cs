@@ -43,6 +43,7 @@ public class EnemyTests : GameTest
         var g = Body("Guard", pos, 1, typeof(AudioSource), typeof(NewEnemy)).GetComponent<NewEnemy>();
         g.GuardObj = center;
         g.ForceField = Body("Field", pos, 1);
+        g.ForceField.SetActive(false);
         g.OrbitTarget = Body("Mark", pos, 1);
         g.sound = new AudioClip { name = "hum" };
         return g;
@@ -111,6 +112,7 @@ public class EnemyTests : GameTest
         player.rigidbody.isKinematic = false;
         Host.Step(2);
         Assert.True(player.rigidbody.velocity.y > 0);
+        Assert.Single(Host.Played(g.audio));
 
         player.transform.position = new Vector3(0, 25, 0);
         player.rigidbody.isKinematic = true;
@@ -151,6 +153,14 @@ public class EnemyTests : GameTest
         Object.Destroy(h.gameObject);
         Host.Step();
         Assert.Empty(SpaceObject.Enemies);
+    }
+
+    [Fact]
+    public void HunterWithNoPlanetWaitsIdle()
+    {
+        var h = Hunter(Vector3.zero);
+        Host.Step(3);
+        Assert.Equal(Vector3.zero, h.rigidbody.velocity);
     }
 
     [Theory]

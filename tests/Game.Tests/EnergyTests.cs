@@ -206,6 +206,7 @@ public class EnergyTests : PlayScene
     [InlineData(typeof(Sun2D))]
     [InlineData(typeof(Star))]
     [InlineData(typeof(Planet2D))]
+    [InlineData(typeof(EnergyGenerator))]
     public void OrbHittingABodyIsDestroyedAndFeedsASun(Type body)
     {
         var b = Obj("Body", Vector3.zero, 10, typeof(SphereCollider), typeof(MeshRenderer), typeof(AudioSource), body);
@@ -215,6 +216,8 @@ public class EnergyTests : PlayScene
         Assert.False(orb);
         var sun = b.GetComponent<Sun2D>();
         if (sun) Assert.Equal(807, sun.CurrentEnergy);
+        var gen = b.GetComponent<EnergyGenerator>();
+        if (gen) Assert.Equal(1, gen.getSurfaceEnergy());
     }
 
     [Fact]
@@ -392,6 +395,20 @@ public class EnergyTests : PlayScene
     }
 
     [Fact]
+    public void PlayerTouchingAWinPlanetIsVictory()
+    {
+        var cam = Cam();
+        var win = Planet(Vector3.zero, true, typeof(AudioSource)).GetComponent<Planet2D>();
+        win.WinPlanet = true;
+        win.woohoo = Clip("woohoo");
+        Player(new Vector3(0, 21, 0), 0);
+        Host.Step(5);
+        Assert.Contains(Host.Gui, r => r.Text == "VICTORY!");
+        Assert.Equal(1, Host.Stops(cam.audio));
+        WinsThenLoadsMenu(win.audio, win.woohoo, 140);
+    }
+
+    [Fact]
     public void SunReachingGoalIsVictory()
     {
         var cam = Cam();
@@ -417,6 +434,6 @@ public class EnergyTests : PlayScene
         Host.Step();
         Assert.Equal(lastPlanet ? 3 : 2, LastLevel);
         Assert.Equal(lastPlanet ? null : "MainMenu", Application.loadedLevelName);
-        if (lastPlanet) Assert.Equal(planet.transform.position, ec.transform.position);
+        if (lastPlanet) Assert.Equal(21, (planet.transform.position - ec.transform.position).magnitude, 3);
     }
 }

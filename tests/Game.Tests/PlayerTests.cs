@@ -100,7 +100,20 @@ public class PlayerTests : GameTest
         Assert.Equal(1, Vector3.Dot(p.transform.up, p.transform.position.normalized), 2);
         Host.Step(60);
         Assert.Equal(21, p.transform.position.magnitude, 0);
-        Assert.InRange(p.transform.position.z, 10, 21);
+        Assert.InRange(p.transform.position.z, 5, 7);
+    }
+
+    [Fact]
+    public void AWalksTheOtherWayAndEscapeGoesBackToTheMenu()
+    {
+        Host.AddLevel("MainMenu", () => { });
+        var p = OnSurface();
+        Key(KeyCode.A, true);
+        Host.Step(60);
+        Assert.True(p.transform.position.z < -3);
+        Key(KeyCode.Escape, true);
+        Host.Step();
+        Assert.Equal("MainMenu", Application.loadedLevelName);
     }
 
     [Fact]
@@ -198,7 +211,8 @@ public class PlayerTests : GameTest
         p.rigidbody.velocity = new Vector3(0, 9, 9);
         Key(KeyCode.G, true);
         Host.Step();
-        Assert.Equal(p.lastVisited.transform.position, p.transform.position);
+        Assert.Equal(21, (p.transform.position - p.lastVisited.transform.position).magnitude, 3);
+        Assert.Equal(0, p.transform.position.x);
         Assert.Equal(Vector3.zero, p.rigidbody.velocity);
         Assert.Same(p.lastVisited.transform, p.transform.parent);
     }

@@ -87,7 +87,10 @@ public class PrototypeTests : GameTest
         Key(KeyCode.Space, false);
         Host.Step();
         Press(KeyCode.Space);
-        Assert.Equal(20, p.rigidbody.velocity.y);
+        Assert.Equal(10, p.rigidbody.velocity.y);
+        Make("Second", Vector3.zero, typeof(Rigidbody), typeof(Player));
+        Host.Step();
+        Assert.Equal(new Vector3(0, -9.81f * 30, 0), Physics.gravity);
         Key(KeyCode.W, true);
         Host.Step(30);
         Assert.Equal(100, p.rigidbody.velocity.z);
@@ -180,11 +183,15 @@ public class PrototypeTests : GameTest
         Assert.Equal(new Vector3(0, 0, 5), p.rigidbody.velocity);
         Key(KeyCode.Space, true);
         Host.Step(3);
+        Key(KeyCode.Space, false);
+        Host.Step();
+        Press(KeyCode.Space);
         Assert.Equal(new Vector3(0, 10, 5), p.rigidbody.velocity);
         Assert.Equal(p.rigidbody.velocity.normalized, p.transform.forward);
         Key(KeyCode.C, true);
         Host.Step();
         Assert.Equal(Vector3.zero, p.rigidbody.velocity);
+        Assert.Equal(new Vector3(0, 10, 5).normalized, p.transform.forward);
     }
 
     [Theory]
@@ -194,7 +201,7 @@ public class PrototypeTests : GameTest
     {
         var p = Flyer(new Vector3(0, 0, -30));
         World(p, Vector3.zero, 10, 40);
-        Host.Step();
+        Host.Step(2);
         var up = new Vector3(0, 0, -1);
         Assert.Equal(up, p.transform.up);
         var forward = p.transform.forward;

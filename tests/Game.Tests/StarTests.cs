@@ -55,11 +55,10 @@ public class StarTests : PlayScene
         var star = Sun(new Vector3(0, 0, 300), 2);
         var cond = Condition(new GameObject("Cond"), star, 1);
         var first = Piece(star, new Vector3(0, 0, -2.5f));
-        var noise = first.audio;
         Piece(star, new Vector3(0, 0, 30));
         body.rigidbody.velocity = new Vector3(0, 0, 20);
         Host.Step(2);
-        Assert.Equal(first.collectingNoise, Host.Played(noise).Single());
+        Assert.Equal(first.collectingNoise, Host.Played(GameObject.Find("One shot audio").audio).Single());
         Assert.False(first);
         Assert.Equal(1, star.mCollectedPieces);
         Assert.True(cond.isMet());
@@ -200,6 +199,6 @@ public class StarTests : PlayScene
         Host.Step();
         Assert.Equal(safe ? 3 : 2, LastLevel);
         Assert.Equal(safe ? null : "MainMenu", Application.loadedLevelName);
-        if (safe) Assert.Equal(planet.transform.position, ec.transform.position);
+        if (safe) Assert.Equal(21, (planet.transform.position - ec.transform.position).magnitude, 3);
     }
 }

@@ -79,6 +79,18 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void GelatinGoesOnSlowingWhenABodyInsideIsDestroyed()
+    {
+        Neb(NebulaType.Gelatin, Vector3.zero, "Player");
+        var gone = Body("Player", new Vector3(0, 2, 0), new Vector3(0, 0, 20));
+        var ship = Body("Player", new Vector3(0, -2, 0), new Vector3(0, 0, 20));
+        Host.Step();
+        UnityEngine.Object.Destroy(gone);
+        Host.Step(5);
+        Assert.InRange(ship.rigidbody.velocity.magnitude, 9, 10);
+    }
+
+    [Fact]
     public void EnergyMagnetPullsEnergyAndSlowsWhatIsInside()
     {
         Neb(NebulaType.EnergyMagnet, Vector3.zero, "Player");
@@ -123,7 +135,7 @@ public class WorldTests : GameTest
     }
 
     [Theory]
-    [InlineData(true, 6f, 10f)]
+    [InlineData(true, 6f, 3f)]
     [InlineData(false, 20f, 10f)]
     public void PointPathTurnsAtTheEnd(bool loop, float y, float z)
     {
