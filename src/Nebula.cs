@@ -140,17 +140,7 @@ public class Nebula : MonoBehaviour {
 		case NebulaType.EnergyMagnet:
             EnergyMagnet();
             for (int i = 0; i < mCurrentObjs.Count; i++)
-            {
-                if (mCurrentObjs[i] == null)
-                {
-                    mCurrentObjs.RemoveAt(i);
-                    i--;
-                }
-                else
-                {
-                    Gelatin(mCurrentObjs[i]);
-                }
-            }
+                Gelatin(mCurrentObjs[i]);
 			break;
 		case NebulaType.Vampire:
 			for(int i=0; i<mCurrentObjs.Count; i++)
