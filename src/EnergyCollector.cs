@@ -60,10 +60,10 @@ public class EnergyCollector : MonoBehaviour
 
     void Update()
     {
-        AimObj ajsflakd = TabletInput.Aim();
+        AimObj aim = TabletInput.Aim();
         // Aim state resets only after an aim was seen and both the aim and shoot inputs are
         // released.
-        if (ajsflakd.dir.magnitude <= 0 && !TabletInput.Shoot() && ShootPressed)
+        if (aim.dir.magnitude <= 0 && !TabletInput.Shoot() && ShootPressed)
         {
             ShootPressed = false;
             ShootEnergy = 0;
@@ -86,14 +86,11 @@ public class EnergyCollector : MonoBehaviour
             CollectedEnergy += 3;
         }
 
-        AimObj ahsdhfkjasdfahsd = TabletInput.Aim();
-        if (ahsdhfkjasdfahsd.dir.magnitude > 0)
+        AimObj aim = TabletInput.Aim();
+        if (aim.dir.magnitude > 0)
         {
             ShootPressed = true;
             ShootEnergy = MaxEnergy;
-            AimObj awsomeness = TabletInput.Aim();
-            Vector3 glory = new Vector3(0, awsomeness.dir.y, awsomeness.dir.x);
-            glory.Normalize();
         }
 		
 		// The sound plays once, muting the main camera's AudioSource; three seconds after the
@@ -104,10 +101,10 @@ public class EnergyCollector : MonoBehaviour
 			if(!woohooPlayed)
 			{
                 
-                AudioSource audioy = Camera.main.GetComponent("AudioSource") as AudioSource;
-                if (audioy)
+                AudioSource music = Camera.main.GetComponent("AudioSource") as AudioSource;
+                if (music)
                 {
-                    audioy.mute = true;
+                    music.mute = true;
                 }
 				audio.PlayOneShot(woohoo);
 				woohooPlayed = true;
@@ -177,7 +174,7 @@ public class EnergyCollector : MonoBehaviour
                     energy.SetValue(ShootEnergy);
                     energy.SetPlayer();
                 }
-                Rigidbody rigidbody = shot.gameObject.rigidbody as Rigidbody;
+                Rigidbody rigidbody = shot.rigidbody;
 
                 if (rigidbody)
                 {
@@ -226,7 +223,7 @@ public class EnergyCollector : MonoBehaviour
                     energy.SetValue(10);
                     energy.SetPlayer();
                 }
-                Rigidbody shotBody = shot.gameObject.rigidbody as Rigidbody;
+                Rigidbody shotBody = shot.rigidbody;
 
                 if (shotBody)
                 {
@@ -245,7 +242,6 @@ public class EnergyCollector : MonoBehaviour
         style.normal.textColor = Color.white;
         style.fontSize = Screen.height / 8;
         Vector2 textSize = new Vector2(130, 130);
-        Vector2 abs = new Vector2(0, Screen.height / 2);
         // The label appears only when CollectedEnergy is above WinEnergy.
         if (CollectedEnergy > WinEnergy)
         {
