@@ -5,13 +5,13 @@ public class EnemyParticleScript : MonoBehaviour {
     public int things = 4;
     private float timer;
     private int index;
-    private Transform yes;
+    private Transform child;
     
 	// Use this for initialization
 	void Start () {
         timer = 0.0f;
         index = 0;
-        yes = transform.GetChild(index);
+        child = transform.GetChild(index);
 	}
 	
 	// Update is called once per frame
@@ -21,14 +21,14 @@ public class EnemyParticleScript : MonoBehaviour {
         // children; the timer resets to zero, dropping any overshoot.
         if (timer >= SPF) {
             timer = 0.0f;
-            yes = transform.GetChild(index);
-            yes.renderer.enabled = false;
+            child = transform.GetChild(index);
+            child.renderer.enabled = false;
             index++;
             if (index >= things) {
                 index = 0;
             }
-            yes = transform.GetChild(index);
-            yes.renderer.enabled = true;
+            child = transform.GetChild(index);
+            child.renderer.enabled = true;
         }
         float mod = 0.5f;
         // When local right lies within 0.5 of world left on x, turn 180 degrees about z and mirror

@@ -35,8 +35,8 @@ public class OnPlanetIndicator : MonoBehaviour
 	
 	void OnCollisionStay(Collision collision)
 	{
-		Planet2D Begin = (Planet2D)collision.gameObject.GetComponent("Planet2D");
-		if(Begin)
+		Planet2D planet = (Planet2D)collision.gameObject.GetComponent("Planet2D");
+		if(planet)
 		{
 			// Any Planet2D collider sets the flag; leaving any one clears it even if another is
 			// still touching.
@@ -46,8 +46,8 @@ public class OnPlanetIndicator : MonoBehaviour
 	
 	void OnCollisionExit(Collision collision)
 	{
-		Planet2D Begin = (Planet2D)collision.gameObject.GetComponent("Planet2D");
-		if(Begin)
+		Planet2D planet = (Planet2D)collision.gameObject.GetComponent("Planet2D");
+		if(planet)
 		{
 			mOnSurface  = false;
 		}

@@ -51,7 +51,7 @@ public class PlanetSeekState : StateMachineState
         // one is picked here.
         if (mTarget == null)
         {
-            float mMinDist = float.PositiveInfinity;
+            float minDist = float.PositiveInfinity;
 
             // With a buffer of zero the previous target is not excluded.
             if (mFailedBountyShame != null && mPlanetBuffer > 0)
@@ -65,23 +65,22 @@ public class PlanetSeekState : StateMachineState
                 float dist = Vector3.Distance(unit.transform.position, planet.transform.position);
                 // With <=, a later planet at the same distance replaces an earlier one, so ties go
                 // to the last in list order.
-                if (dist <= mMinDist)
+                if (dist <= minDist)
                 {
-                    // True means the planet is NOT in the recent list and may be chosen.
-                    bool inBuffer = true;
+                    bool notInBuffer = true;
                     foreach (GameObject gameObject in mLatestPlanets)
                     {
                         if (gameObject == planet.gameObject)
                         {
-                            inBuffer = false;
+                            notInBuffer = false;
                             break;
                         }
                     }
 
-                    if (inBuffer)
+                    if (notInBuffer)
                     {
                         mTarget = planet.gameObject;
-                        mMinDist = dist;
+                        minDist = dist;
                     }
                 }
             }
@@ -117,7 +116,7 @@ public class PlanetSeekState : StateMachineState
             }
         }
 
-        float mMinDist = float.PositiveInfinity;
+        float minDist = float.PositiveInfinity;
         foreach (Planet2D planet in SpaceObject.Planets)
         {
 
@@ -146,22 +145,22 @@ public class PlanetSeekState : StateMachineState
             // Unlike onEntrance, the target is re-chosen every tick, so it can switch as the unit
             // moves.
             float dist = Vector3.Distance(unit.transform.position, planet.transform.position);
-            if (dist <= mMinDist)
+            if (dist <= minDist)
             {
-                bool inBuffer = true;
+                bool notInBuffer = true;
                 foreach (GameObject gameObject in mLatestPlanets)
                 {
                     if (gameObject == planet.gameObject)
                     {
-                        inBuffer = false;
+                        notInBuffer = false;
                         break;
                     }
                 }
 
-                if (inBuffer)
+                if (notInBuffer)
                 {
                     mTarget = planet.gameObject;
-                    mMinDist = dist;
+                    minDist = dist;
                 }
             }
         }

@@ -139,12 +139,12 @@ public class TabletInput : MonoBehaviour
             if (pair.Key == TouchType.Aim)
             {
                 CustomTouch y = pair.Value;
-                bool foundMatchID = true;
+                bool aimFingerGone = true;
                 foreach (Touch t in Input.touches)
                 {
                     if (t.fingerId == pair.Value.ID)
                     {
-                        foundMatchID = false;
+                        aimFingerGone = false;
                         y.DistanceTraveled = (pair.Value.OriginalPosition - t.position).magnitude;
                         y.LifeTime += Time.deltaTime;
                         y.Position = t.position;
@@ -154,7 +154,7 @@ public class TabletInput : MonoBehaviour
 
                 // The aim finger is gone: a short, still touch becomes Switch when on a planet
                 // surface, a release off the player becomes Shoot.
-                if (foundMatchID == true)
+                if (aimFingerGone == true)
                 {
                     if (pair.Value.LifeTime <= TapTime && pair.Value.DistanceTraveled <= MovementBuffer)
                     {
