@@ -36,7 +36,7 @@ public class Energy : MonoBehaviour
         //stick to immobile parents
         //set parent to null
         transform.parent = null;
-        transform.localScale = Vector3.one * (float) Value * ScaleFactor;
+        transform.localScale = Vector3.one * Value * ScaleFactor;
         transform.parent = parent;
 
         SpaceObject.Energies.Add(this);
@@ -70,7 +70,7 @@ public class Energy : MonoBehaviour
             //stick to immobile parents
             //set parent to null
             transform.parent = null;
-            transform.localScale = Vector3.one * (float)Value * ScaleFactor;
+            transform.localScale = Vector3.one * Value * ScaleFactor;
             transform.parent = parent;
         }
     }
@@ -93,7 +93,7 @@ public class Energy : MonoBehaviour
         //stick to immobile parents
         //set parent to null
         transform.parent = null;
-        transform.localScale = Vector3.one * (float) Value * ScaleFactor;
+        transform.localScale = Vector3.one * Value * ScaleFactor;
         transform.parent = parent;
     }
 

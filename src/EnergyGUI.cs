@@ -45,7 +45,7 @@ public class EnergyGUI : MonoBehaviour
     {
         Value = value;
         Collector = collector;
-        transform.localScale = Vector3.one * (float)Value * ScaleFactor;
+        transform.localScale = Vector3.one * Value * ScaleFactor;
     }
 
     void OnDestroy()

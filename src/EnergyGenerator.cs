@@ -192,7 +192,7 @@ public class EnergyGenerator : MonoBehaviour
 
             // Example: energy 10, Max 20, Resistance 1, PlayerTimer 0 gives t = 11/20 = 0.55 and
             // intensity 0.45 * 0.6 = 0.27; higher energy gives a lower value.
-            float t = ((float) PlanetEnergy * Resistance + (Resistance - PlayerTimer)) / ((float) MaxPlanetEnergy * Resistance);
+            float t = (PlanetEnergy * Resistance + (Resistance - PlayerTimer)) / (MaxPlanetEnergy * Resistance);
             float scaled = 1.0f - t;
 
             scaled *= IntensityFloor;

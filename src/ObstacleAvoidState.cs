@@ -102,8 +102,8 @@ public class ObstacleAvoidState : StateMachineState
 		NormVec *= mRadius;
 		
 		// Degrees to radians: 20 degrees gives about 0.349.
-		float degUpRad = mCheckAngle* 0.0174532925f;
-		float degDownRad = -mCheckAngle* 0.0174532925f; 
+		float degUpRad = mCheckAngle* Mathf.Deg2Rad;
+		float degDownRad = -mCheckAngle* Mathf.Deg2Rad; 
 		
 		// Forward rotated about the x axis by plus and minus mCheckAngle in the y-z plane; x is
 		// dropped.

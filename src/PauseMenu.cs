@@ -131,9 +131,9 @@ public class PauseMenu : MonoBehaviour {
 			// uses U 0.25 to 0.5.
 			GUI.DrawTextureWithTexCoords(new Rect(btnPos.x, btnPos.y, btnSize.x, btnSize.y), 
 											PopUps[popupIndex], 
-											new Rect((float)popupScreenIndex/(float)PopupScreens[popupIndex], 
+											new Rect((float)popupScreenIndex/PopupScreens[popupIndex], 
 														0, 
-														1.0f/(float)PopupScreens[popupIndex], 
+														1.0f/PopupScreens[popupIndex], 
 														1));
 		}
 	}

@@ -57,7 +57,7 @@ public class SpacePlayer2D : MonoBehaviour
 	void Awake()
 	{
 		// FixedUpdate uses mAnimator with no null check, so this object needs an Animator.
-		mAnimator = gameObject.GetComponent<Animator>() as Animator;
+		mAnimator = gameObject.GetComponent<Animator>();
 
 		if (!(this is PlanetDweller))
 		{
@@ -215,7 +215,7 @@ public class SpacePlayer2D : MonoBehaviour
 		if (Input.GetKey(KeyCode.Escape) || Input.GetButton("XboxBack"))
 		{
             // Going back to the menu lowers the stored LastLevel by one, never below 0.
-            int lastLvl = PlayerPrefs.GetInt(MenuGUI.LastLevel, (int)0) - 1;
+            int lastLvl = PlayerPrefs.GetInt(MenuGUI.LastLevel, 0) - 1;
 
             if (lastLvl < 0) lastLvl = 0;
 			PlayerPrefs.SetInt(MenuGUI.LastLevel, lastLvl);

@@ -112,7 +112,7 @@ public class Star : Planet2D
 		// Linear interpolation by progress. With StartSize 70, EndSize 90 and 2 of 3 pieces the
 		// target is 70 + 2/3 * 20 ≈ 83.3, and it overshoots past EndSize when more than
 		// NumStarPieces are collected.
-		targetScale = (StartSize + (((float)mCollectedPieces / (float)NumStarPieces) * (EndSize - StartSize))) * Vector3.one;
+		targetScale = (StartSize + (((float)mCollectedPieces / NumStarPieces) * (EndSize - StartSize))) * Vector3.one;
 
 		CollectionInfo info;
 		info.Sun = this.gameObject;
@@ -143,7 +143,7 @@ public class Star : Planet2D
 			else 
 			{
 				Debug.Log (SpaceObject.Player.GetComponent<SpacePlayer2D>().lastVisited);
-                int lastLvl = PlayerPrefs.GetInt(MenuGUI.LastLevel, (int)0) - 1;
+                int lastLvl = PlayerPrefs.GetInt(MenuGUI.LastLevel, 0) - 1;
 
                 if (lastLvl < 0) lastLvl = 0;
                 PlayerPrefs.SetInt(MenuGUI.LastLevel, lastLvl);
