@@ -204,8 +204,7 @@ public class SpacePlayer2D : MonoBehaviour
 			mTurned = !mTurned;
 		}
 		
-		Vector3 movevec = new Vector3(0, 0, 1);
-		Move(movevec);
+		Move(new Vector3(0, 0, 1));
 	}
 
 	private void handleControllerInput()

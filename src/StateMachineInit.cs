@@ -11,16 +11,13 @@ public class StateMachineInit : MonoBehaviour
 
         PlanetSeekState planetSeekState = new PlanetSeekState();
         planetSeekState.init(0, 3, .1f, 20f, 50f, 10);
-        StateMachineState planetSeek = planetSeekState;
 
         EnergyCollectState energyCollectState = new EnergyCollectState();
         energyCollectState.init(1, .3f, 100f, 50f, 25f, 10, 35);
-        StateMachineState energyCollect = energyCollectState;
 
         ObstacleAvoidState obstacleAvoidState = new ObstacleAvoidState();
         // The first value here is 20, while the creator uses 25 for the same state.
         obstacleAvoidState.init(2, 20f, 20f, .1f);
-        StateMachineState obstacleAvoid = obstacleAvoidState;
 
         StateMachineTransition transitionToEnergyCollect = new StateMachineTransition();
         transitionToEnergyCollect.init(TransitionType.ENERGY_CHASE_TRANSITION, 1);
@@ -31,16 +28,16 @@ public class StateMachineInit : MonoBehaviour
         StateMachineTransition transitionToObstacleAvoid = new StateMachineTransition();
         transitionToObstacleAvoid.init(TransitionType.OBSTACLE_AVOID_TRANSITION, 2);
 
-        planetSeek.addTransition(transitionToEnergyCollect);
-        energyCollect.addTransition(transitionToPlanetSeek);
-        energyCollect.addTransition(transitionToObstacleAvoid);
+        planetSeekState.addTransition(transitionToEnergyCollect);
+        energyCollectState.addTransition(transitionToPlanetSeek);
+        energyCollectState.addTransition(transitionToObstacleAvoid);
         // Obstacle avoidance can only return to energy collection. Planet seek has no bounty
         // transition here.
-        obstacleAvoid.addTransition(transitionToEnergyCollect);
+        obstacleAvoidState.addTransition(transitionToEnergyCollect);
 
-        machine.addState(planetSeek);
-        machine.addState(energyCollect);
-        machine.addState(obstacleAvoid);
+        machine.addState(planetSeekState);
+        machine.addState(energyCollectState);
+        machine.addState(obstacleAvoidState);
 
         machine.setInitialStateID(0);
         machine.init();
