@@ -84,10 +84,10 @@ public class SpacePlayer : MonoBehaviour
 		}
 
 		// Holding Space fires only one impulse, because isJumping stays true until the key is
-		// released; a press in the air fires none.
+		// released.
 		if (Input.GetKey(KeyCode.Space))
 		{
-			if (!isJumping && rigidbody.velocity.y == 0)
+			if (!isJumping)
 				rigidbody.AddRelativeForce(new Vector3(0, JumpSpeed, 0), ForceMode.Impulse);
 			isJumping = true;
 		}

@@ -183,15 +183,25 @@ public class PrototypeTests : GameTest
         Assert.Equal(new Vector3(0, 0, 5), p.rigidbody.velocity);
         Key(KeyCode.Space, true);
         Host.Step(3);
-        Key(KeyCode.Space, false);
-        Host.Step();
-        Press(KeyCode.Space);
         Assert.Equal(new Vector3(0, 10, 5), p.rigidbody.velocity);
         Assert.Equal(p.rigidbody.velocity.normalized, p.transform.forward);
         Key(KeyCode.C, true);
         Host.Step();
         Assert.Equal(Vector3.zero, p.rigidbody.velocity);
         Assert.Equal(new Vector3(0, 10, 5).normalized, p.transform.forward);
+    }
+
+    [Fact]
+    public void SpacePlayerJumpsOffAPlanetWhereItsUpHasAWorldYPart()
+    {
+        var p = Flyer(new Vector3(0, 12.6f, -16.8f));
+        p.gameObject.AddComponent<SphereCollider>();
+        World(p, Vector3.zero, 100, 40).gameObject.AddComponent<SphereCollider>();
+        Host.Step(10);
+        float before = p.transform.position.magnitude;
+        Key(KeyCode.Space, true);
+        Host.Step(12);
+        Assert.True(p.transform.position.magnitude > before + 1);
     }
 
     [Theory]
